@@ -1,0 +1,22 @@
+using LORVIVIO.EventBus;
+using LORVIVIO.Input;
+using LORVIVIO.StateManagement.Controllers;
+using LORVIVIO.StateManagement.States;
+using UnityEngine;
+
+public class GameplayStateController : StateControllerBehaviour, TouchController
+{
+
+	protected override void Awake()
+	{
+		base.Awake();		
+	}
+
+	/// <summary>
+	/// Handles no touches here and always returns false.
+	/// </summary>
+	public bool HandleTouch(TouchWrapper touch)
+	{
+		return false;
+	}
+}

@@ -1,0 +1,75 @@
+namespace LORVIVIO.StateManagement
+{
+    /// <summary>
+    /// Without DataContract this is handled by number, which follows declaration order, so
+    /// inserting a member shifts every later value.
+    /// </summary>
+    public enum GameAction
+    {
+        /// <summary>
+        /// None is 0, the default of an unset field, so an unassigned action reads as None.
+        /// </summary>
+        None,
+        BackButton,
+        Play,
+        Review,
+        Grid,
+        Resume,
+        Shop,
+        VIP,
+        Settings,
+        Sound,
+        Stats,
+        Help,
+        SinglePlayer,
+        TwoPlayers,
+        SetDifficulty,
+        SetRounds,
+        SetPlayers,
+        ToggleCrawford,
+        ToggleDoubling,
+        HelpCrawford,
+        HelpDoubling,
+        Customize,
+        SettingsScrollBack,
+        SettingsScrollPiece,
+        SettingsSelectBack,
+        SettingsSelectPiece,
+        SettingsGoogle,
+        ShopPurchase,
+        StatsReset,
+        StatsDoReset,
+        CustomizeOption,
+        CustomizeOptionUnlock,
+        CustomizeFeature,
+        CustomizeColor,
+        CustomizeSubcategory,
+        CustomizeLeft,
+        CustomizeRight,
+        CustomizeToggle,
+        CustomizeSave,
+        CustomizeDontSave,
+        CustomizeName,
+        CustomizeMale,
+        CustomizeFemale,
+        GamePlayRoll,
+        GamePlayStart,
+        GamePlayAcceptDouble,
+        GamePlayRejectDouble,
+        GamePlayField,
+        GamePlayChecker,
+        GamePlayDoNext,
+        GamePlayHome,
+        GamePlayBand,
+        GamePlayScore,
+        GamePlayUndo,
+        GamePlayDouble,
+        GamePlayContinue,
+        GamePlayConfirmDouble,
+        GamePlayCancelDouble,
+        TutorialDialogAccept,
+        TutorialDialogReject,
+        TutorialQuit,
+        ProvidersDebug
+    }
+}

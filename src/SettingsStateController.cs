@@ -1,0 +1,16 @@
+using LORVIVIO.EventBus;
+using LORVIVIO.Input;
+using LORVIVIO.StateManagement.Controllers;
+using LORVIVIO.StateManagement.States;
+using UnityEngine;
+
+public class SettingsStateController : StateControllerBehaviour, TouchController
+{ 
+	/// <summary>
+	/// Handles no touches here and always returns false.
+	/// </summary>
+	public bool HandleTouch(TouchWrapper touch)
+	{
+		return false;
+	}
+}
