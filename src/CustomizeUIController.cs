@@ -170,10 +170,12 @@ public class CustomizeUIController : StateControllerUiBehaviour
 		NameButton.RegisterClick(GameAction.CustomizeName);
 		ToggleButton.RegisterClick(GameAction.CustomizeToggle);
 		SaveButton.RegisterClick(GameAction.CustomizeSave);
+		MaleButton.RegisterClick(GameAction.CustomizeMale);
+		FemaleButton.RegisterClick(GameAction.CustomizeFemale);
 
-		LORVIVIO.Backgammon.Helpers.SetLocalizedText(BackButton, "BackButton");
-		LORVIVIO.Backgammon.Helpers.SetLocalizedText(SaveButton, "Avatar/Save");
-		LORVIVIO.Backgammon.Helpers.SetLocalizedText(ToggleButton, "Avatar/Random");
+		Helpers.SetLocalizedText(BackButton, "BackButton");
+		Helpers.SetLocalizedText(SaveButton, "Avatar/Save");
+		Helpers.SetLocalizedText(ToggleButton, "Avatar/Random");
 	}
 
 	/// <summary>

@@ -929,11 +929,6 @@ public class DalmelorCrossPromoDialogController : DialogController
                 Salad.SaladAnalytics.Instance.GridPromos.LORVIVIOHomepageClick();
                 DalmelorPromoLib.RedirectToLorvivioHomepage();
             }
-
-            if (promo != null)
-            {
-                DalmelorPromoLib.DoPromoClick(promo.Promo);
-            }
         }
         else
         {

@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using DialogState = LORVIVIO.Backgammon.DialogState;
 
 /// <summary>
 /// Dialog for the opening roll: each player gets one die and the higher value moves first, with
@@ -143,13 +144,15 @@ public class InitialRollDialogController : DialogController {
 	/// </summary>
 	void ShowOrder(GameObject badge, bool first)
 	{
+		// Active first: an inactive badge's Text is not found. Nothing is drawn before the frame
+		// ends, so it still fades in from transparent.
+		badge.SetActive(true);
 		var img = badge.GetComponent<AtlasImage>();
 		var text = badge.GetComponentInChildren<Text>();
 
 		Vanish(img);
 		Vanish(text);
 
-		badge.SetActive(true);
 		if (first)
 		{
 			img.SetSpriteAndMaterialWithName("gameplay_dialog_first");

@@ -2,6 +2,7 @@ using LORVIVIO.Backgammon;
 using LORVIVIO.Backgammon.Controller.Dialog;
 using LORVIVIO.UI;
 using UnityEngine.UI;
+using DialogState = LORVIVIO.Backgammon.DialogState;
 
 /// <summary>
 /// Only maps the buttons to Accept and Reject. MessageText is not filled in here.

@@ -9,5 +9,6 @@ public enum RandomAvatarIdentity
 	Male,
 	Female,
 	Both,
-	Ignore
+	Ignore,
+	Neither
 }

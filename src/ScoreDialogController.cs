@@ -2,6 +2,7 @@ using LORVIVIO.Backgammon;
 using LORVIVIO.Backgammon.Controller.Dialog;
 using LORVIVIO.UI;
 using UnityEngine.UI;
+using DialogState = LORVIVIO.Backgammon.DialogState;
 
 public class ScoreDialogController : DialogController {
 

@@ -46,6 +46,13 @@ namespace Dalmelor
         internal static string PUSH_TOKEN_REGISTER_URL;
         internal static string PUSH_LOG_URL;
 
+        /// <summary>
+        /// What the promo request tells about the game; valid once the session has started.
+        /// </summary>
+        internal static string GAME_ID { get { return applicationKey; } }
+        internal static string GAME_VERSION { get { return stateData.AppVersion; } }
+        internal static PlatformType PLATFORM { get { return stateData.Platform; } }
+
         private const int STARTUP_DELAY_MS = 15;
         private const int BANNER_AD_REQUEST_DEFAULT_REFRESH_TIME = 31;
         private const int SESSION_RESTART_IN_HOURS = 12;
@@ -94,8 +101,8 @@ namespace Dalmelor
         private static OnNewSessionStarted _onNewSessionStarted;
         private static OnAdMediationLoaded _onAdMediationLoadedGameThreadCallback;
 
-        private static List<Action> _gameThreadCallbacks;
-        private static object _lockForUpdateFunction;
+        private static List<Action> _gameThreadCallbacks = new List<Action>();
+        private static object _lockForUpdateFunction = new object();
         internal static DalmelorState stateData { get; private set; }
         private static DateTime _timeWhenToForceStartNewSession;
 
@@ -169,9 +176,12 @@ namespace Dalmelor
         /// </summary>
         public static void PreInitOnMainThread()
         {
+            // A second start in one process (a new Main) waits until the work of the first has ended.
+            Task.WaitAny(_startWork);
             _wasPreinitCalled = true;
             LogFilePathHelper.PreInitOnMainThread();
             DalmelorDeviceAndUserPlatformHelpers.PreInitOnMainThread();
+            DalmelorFilePlatformHelpers.PreInitOnMainThread();
         }
 
         /// <summary>
@@ -191,8 +201,8 @@ namespace Dalmelor
 
             _onNewSessionStarted = onNewSessionStarted;
             _onAdMediationLoadedGameThreadCallback = onAdMediationLoadedGameThreadCallback;
-            SetServerURLs(forceUseTestServer);
             _debugMode = new DebugMode(isDebugBuild);
+            SetServerURLs(forceUseTestServer);
 
             if (!isDebugBuild && forceUseTestServer)
             {
@@ -234,22 +244,22 @@ namespace Dalmelor
 
             WasInitialized = true;
 
-            if (DalmelorLib.applicationKey != applicationKey)
-            {
-                DalmelorLib.applicationKey = applicationKey;
-                mode = AdDalmelorMode.Advertising;
-                experimentType = experimentStaticType;
+            // Every start of the game (also a second Main in one process) starts a new session.
+            DalmelorLib.applicationKey = applicationKey;
+            mode = AdDalmelorMode.Advertising;
+            experimentType = experimentStaticType;
 
-                IsSessionReady = false;
-                RefreshTime = BANNER_AD_REQUEST_DEFAULT_REFRESH_TIME;
+            IsSessionReady = false;
+            RefreshTime = BANNER_AD_REQUEST_DEFAULT_REFRESH_TIME;
 
-                DalmelorUserIdRetrieval.InitUserID_MainThread(platform, OnUserIdRetrieved);
-            }
+            DalmelorUserIdRetrieval.InitUserID_MainThread(platform, OnUserIdRetrieved);
         }
+
+        private static Task _startWork = Task.CompletedTask;
 
         private static void OnUserIdRetrieved(PlatformType platform)
         {
-            Task.Run(() => InitDalmelorThread_WorkerThread(platform));
+            _startWork = Task.Run(() => InitDalmelorThread_WorkerThread(platform));
         }
 
         public delegate void OnAdMediationLoaded(AdMediationConfig mediationConfig);
@@ -317,7 +327,7 @@ namespace Dalmelor
 
         internal static bool IsErrorReportingToServerEnabled;
 
-        internal static DalmelorErrorReportingState ErrorReportingState;
+        internal static DalmelorErrorReportingState ErrorReportingState = CreateDefaultErrorReportingState();
 
         public class DalmelorConnectionState
         {
@@ -343,7 +353,7 @@ namespace Dalmelor
             }
         }
 
-        private static DalmelorConnectionState ConnectionState;
+        private static DalmelorConnectionState ConnectionState = new DalmelorConnectionState();
 
         public static string GetIsBackendConnectionOK()
         {
@@ -554,14 +564,24 @@ namespace Dalmelor
                 }
             }
 
-            SESSION_URL = useTestServer ? URLsTestServer.SESSION_URL : URLsProductionServer.SESSION_URL;
-            ADREQ_URL = useTestServer ? URLsTestServer.ADREQ_URL : URLsProductionServer.ADREQ_URL;
-            PROMO_REQUEST_URL = useTestServer ? URLsTestServer.PROMO_REQUEST_URL : URLsProductionServer.PROMO_REQUEST_URL;
-            PROMO_LOG_URL = useTestServer ? URLsTestServer.PROMO_LOG_URL : URLsProductionServer.PROMO_LOG_URL;
-            POPUP_REQUEST_URL = useTestServer ? URLsTestServer.POPUP_REQUEST_URL : URLsProductionServer.POPUP_REQUEST_URL;
-            POPUP_LOG_URL = useTestServer ? URLsTestServer.POPUP_LOG_URL : URLsProductionServer.POPUP_LOG_URL;
-            PUSH_TOKEN_REGISTER_URL = useTestServer ? URLsTestServer.PUSH_TOKEN_REGISTER_URL : URLsProductionServer.PUSH_TOKEN_REGISTER_URL;
-            PUSH_LOG_URL = useTestServer ? URLsTestServer.PUSH_LOG_URL : URLsProductionServer.PUSH_LOG_URL;
+            SESSION_URL = ServerFromSetting(useTestServer ? URLsTestServer.SESSION_URL : URLsProductionServer.SESSION_URL);
+            ADREQ_URL = ServerFromSetting(useTestServer ? URLsTestServer.ADREQ_URL : URLsProductionServer.ADREQ_URL);
+            PROMO_REQUEST_URL = ServerFromSetting(useTestServer ? URLsTestServer.PROMO_REQUEST_URL : URLsProductionServer.PROMO_REQUEST_URL);
+            PROMO_LOG_URL = ServerFromSetting(useTestServer ? URLsTestServer.PROMO_LOG_URL : URLsProductionServer.PROMO_LOG_URL);
+            POPUP_REQUEST_URL = ServerFromSetting(useTestServer ? URLsTestServer.POPUP_REQUEST_URL : URLsProductionServer.POPUP_REQUEST_URL);
+            POPUP_LOG_URL = ServerFromSetting(useTestServer ? URLsTestServer.POPUP_LOG_URL : URLsProductionServer.POPUP_LOG_URL);
+            PUSH_TOKEN_REGISTER_URL = ServerFromSetting(useTestServer ? URLsTestServer.PUSH_TOKEN_REGISTER_URL : URLsProductionServer.PUSH_TOKEN_REGISTER_URL);
+            PUSH_LOG_URL = ServerFromSetting(useTestServer ? URLsTestServer.PUSH_LOG_URL : URLsProductionServer.PUSH_LOG_URL);
+        }
+
+        /// <summary>
+        /// The URL on the server that the DALMELOR_SERVER_URL setting names (scheme, host and
+        /// port, e.g. http://127.0.0.1:5000), with the same path; unchanged without the setting.
+        /// </summary>
+        private static string ServerFromSetting(string url)
+        {
+            string server = Environment.GetEnvironmentVariable("DALMELOR_SERVER_URL");
+            return string.IsNullOrEmpty(server) ? url : server.TrimEnd('/') + new Uri(url).AbsolutePath;
         }
 
         private static void NotifyThatAdMediationIsReadyInCache()
@@ -907,7 +927,7 @@ namespace Dalmelor
             sessionBuilder.Append("&osversion=");
             sessionBuilder.Append(WebUtility.UrlEncode(stateData.OsVersion));
             sessionBuilder.Append("&platform=");
-            sessionBuilder.Append(WebUtility.UrlEncode(stateData.Platform));
+            sessionBuilder.Append(WebUtility.UrlEncode(stateData.Platform.ToString()));
             sessionBuilder.Append("&libversion=");
             sessionBuilder.Append(DalmelorLib.GetDalmelorBuildVersion());
             sessionBuilder.Append("&nonce=");
@@ -1001,6 +1021,8 @@ namespace Dalmelor
                 sessionError = e.Message;
                 ConnectionState.ActiveError = e.Message;
             }
+
+            IsSessionReady = IsValidSessionId;
 
             lock (adRequestLock)
             {
@@ -1187,43 +1209,6 @@ namespace Dalmelor
             throw new Exception("Fail: bad platform, if you have windows platform: use UWP instead.");
         }
     }
-
-    [Serializable]
-    public class DalmelorException : Exception
-    {
-        public DalmelorException(string message)
-            : base(message)
-        {
-        }
-    }
-
-    [Serializable]
-    public class DalmelorWrongPlatformException : Exception
-    {
-        public DalmelorWrongPlatformException(string message)
-            : base(message)
-        {
-        }
-    }
-
-    [Serializable]
-    public class DalmelorCannotUseTestServerWhenDebuggerIsNotAttachedOrInRelaseMode : Exception
-    {
-        public DalmelorCannotUseTestServerWhenDebuggerIsNotAttachedOrInRelaseMode(string message)
-            : base(message)
-        {
-        }
-    }
-
-    [Serializable]
-    public class DalmelorNotInitializedException : Exception
-    {
-        public DalmelorNotInitializedException(string message)
-            : base(message)
-        {
-        }
-    }
-
 
     [Serializable]
     public class DalmelorActivatedNotCalledException : Exception

@@ -61,11 +61,21 @@ namespace Dalmelor {
 		}
 
 		/// <summary>
-		/// Loads the locally cached promos.
+		/// Loads the locally cached promos, then requests new ones.
 		/// </summary>
 		internal async static Task Initialize() {
 
+			// A new start of the game begins from its cache, not from what an earlier start held.
+			lock (promoLock) {
+				pendingPromos.Clear();
+				readyPromos.Clear();
+				deleteablePromos.Clear();
+				hasCacheFinishedLoading = false;
+			}
+			cachedTopPromo = null;
+
 			await LoadPromoCache();
+			await RequestPromos();
 		}
 
 		/// <summary>
@@ -77,7 +87,7 @@ namespace Dalmelor {
 			HttpWebRequest webReq = null;
 			WebResponse webResponse = null;
 			try {
-				StringBuilder promoUrlBuilder = new StringBuilder(DalmelorLib.PROMO_URL);
+				StringBuilder promoUrlBuilder = new StringBuilder(DalmelorLib.PROMO_REQUEST_URL);
 				promoUrlBuilder.Append("?");
 
 				promoUrlBuilder.Append("app=");
@@ -173,6 +183,9 @@ namespace Dalmelor {
 					webResponse.Close();
 				}
 			}
+
+			await ProcessPendingPromos(true);
+			SavePromoCache();
 		}
 
 		/// <summary>

@@ -17,6 +17,8 @@ namespace Dalmelor
         public PlatformType Platform;
         public String AppVersion;
         public String Region;
+        public String Model;
+        public String OsVersion;
         public int Version = CUR_VERSION;
         /// <summary>
         /// Only Platform is set here; the other fields stay null until InitBasedOnPlatform runs.
@@ -40,6 +42,8 @@ namespace Dalmelor
             // Region is filled from the language-code helper.
             Region = DalmelorDeviceAndUserPlatformHelpers.GetLanguageCode_ValidAfterPreinitCall_PlatformImplementation();
             AppVersion = DalmelorDeviceAndUserPlatformHelpers.GetAppVersionBasedOnPlatform();
+            Model = DalmelorDeviceAndUserPlatformHelpers.GetModel();
+            OsVersion = DalmelorDeviceAndUserPlatformHelpers.GetOsVersion();
             // Always returns true.
             return true;
         }

@@ -15,6 +15,14 @@ namespace Salad.Advertising
     {
         private static NativeAdController _instance;
         public static NativeAdController Instance { get { return _instance ?? (_instance = new NativeAdController()); } }
+
+        /// <summary>
+        /// Drops the instance and its zones, as a new start of the app does.
+        /// </summary>
+        public static void Reset()
+        {
+            _instance = null;
+        }
         /// <summary>
         /// Stays null until a mediation config arrives or a caller sets it. Zones read it through
         /// Instance.

@@ -1,0 +1,10 @@
+using System;
+
+namespace Dalmelor.Mediation
+{
+    [Serializable]
+    public class AdMediationProvider
+    {
+        public AdMediationProviderMetaData AdMediationProviderMetaData;
+    }
+}

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Linq;
+using LORVIVIO.Backgammon.GameLogic.Data;
+
+namespace LORVIVIO.Backgammon.GameLogic.Players {
+    /// <summary>
+    /// Plays the move chain whose final position the network rates best, and handles the cube with
+    /// fixed win-chance thresholds.
+    /// </summary>
+    public class TDPlayer2 : AIPlayer {
+        private const double ProposeDoublingChance = 0.7;
+        private const double TakeDoublingChance = 0.25;
+
+        private readonly int playerIndex;
+        private readonly NeuralNetwork network;
+
+        /// <summary>
+        /// name is only a label and is not kept.
+        /// </summary>
+        public TDPlayer2(string name, int playerIndex, NeuralNetwork network) {
+            this.playerIndex = playerIndex;
+            this.network = network;
+        }
+
+        public override List<Move> GetMoveChain(GameModelState state) {
+            double winChance;
+            return FindBestChain(state, out winChance);
+        }
+
+        /// <summary>
+        /// The best win chance the player to move in state can reach with its dice.
+        /// </summary>
+        public double getOpponentMaxChanceToWin(GameModelState state) {
+            double winChance;
+            FindBestChain(state, out winChance);
+            return winChance;
+        }
+
+        public override bool ShouldProposeDoubling(GameModelState state, GameScore score) {
+            return network.GetWinChance(state, playerIndex) >= ProposeDoublingChance;
+        }
+
+        public override bool ShouldTakeDoubling(GameModelState state, GameScore score) {
+            return network.GetWinChance(state, playerIndex) >= TakeDoublingChance;
+        }
+
+        /// <summary>
+        /// The chain the player to move rates best, with that rating. Applies the standard rule:
+        /// only chains that play the most dice count, and when just one of two different dice can be
+        /// played, the higher one.
+        /// </summary>
+        private List<Move> FindBestChain(GameModelState state, out double winChance) {
+            var chains = new Dictionary<GameModelState, List<Move>>();
+            PossibleMoves.GetAllPossibleChains(new GameModelState(state), new List<Move>(), ref chains);
+
+            var most = chains.Values.Max(c => c.Count);
+            var candidates = chains.Where(c => c.Value.Count == most).ToList();
+            if (most == 1) {
+                var highest = candidates.Max(c => c.Value[0].DiceUsed);
+                candidates = candidates.Where(c => c.Value[0].DiceUsed == highest).ToList();
+            }
+
+            List<Move> best = null;
+            winChance = double.MinValue;
+            foreach (var candidate in candidates) {
+                var chance = network.GetWinChance(candidate.Key, state.CurrentPlayer);
+                if (chance > winChance) {
+                    winChance = chance;
+                    best = candidate.Value;
+                }
+            }
+            return best;
+        }
+    }
+}

@@ -1,0 +1,172 @@
+using System.Linq;
+using LORVIVIO.Backgammon;
+using LORVIVIO.Backgammon.GameLogic.Data;
+using LORVIVIO.Backgammon.GameLogic.Players;
+using LORVIVIO.UI;
+using Native;
+using UnityEngine;
+using Xunit;
+
+namespace Backgammon.Tests
+{
+    public class ScreensTests
+    {
+        [Fact]
+        public void MainMenuKeepsTheSoundChoiceAndOffersResumeOnlyForASavedMatch()
+        {
+            var main = TestApp.Start(ScreenScenes.All);
+            var menu = main.GameStateManager.MainMenuStateInstance.UiController;
+            Assert.False(menu.Button_Resume.gameObject.activeSelf);
+
+            menu.Button_Sound.onClick.Invoke();
+            main.AppSettings.SavedGame = new SavedGameState();
+            menu.Button_Stats.onClick.Invoke();
+            main.GameStateManager.StatsState.UiController.BackButton.onClick.Invoke();
+
+            Assert.True(main.GameStateManager.MainMenuStateInstance.UiController.Button_Resume.gameObject.activeSelf);
+            Assert.False(TestApp.Restart().AppSettings.SoundOn);
+        }
+
+        [Fact]
+        public void SetupChoicesSurviveTheThemeScreenAndStartTheMatch()
+        {
+            // The scenes a new match opens on, as the gameplay tests register them.
+            GameplayScenes.StartMatch(1);
+            foreach (var (name, build) in ScreenScenes.All)
+            {
+                Host.Scenes[name] = build;
+            }
+            var main = TestApp.Restart();
+            var states = main.GameStateManager;
+            states.MainMenuStateInstance.UiController.Button_Play.onClick.Invoke();
+            var setup = states.GameSetupState.UiController;
+            Assert.Equal(AppSettings.RoundOptions[0], setup.TempSettings.ScoreToPlayTo);
+
+            setup.DifficultyButtons[2].onClick.Invoke();
+            setup.RoundNumButtons[2].onClick.Invoke();
+            setup.PlayerNumButtons[1].onClick.Invoke();
+            setup.RuleDoublingButton.onClick.Invoke();
+            Assert.Equal("rounds-sel", setup.RoundNumButtons[2].GetComponent<AtlasImage>().sprite.name);
+            setup.HelpCrawfordButton.onClick.Invoke();
+            Assert.True(setup.CrawfordHelpText.gameObject.activeSelf);
+            setup.HelpCrawfordButton.onClick.Invoke();
+            Host.RunFrames(60);
+            Assert.False(setup.HelpPanel.gameObject.activeSelf);
+
+            setup.ThemeButton.onClick.Invoke();
+            states.SettingsState.UiController.BackButton.onClick.Invoke();
+            setup = states.GameSetupState.UiController;
+            Assert.Equal(AppSettings.RoundOptions[2], setup.TempSettings.ScoreToPlayTo);
+            Assert.Equal(AppSettings.RoundOptions[0], main.AppSettings.ScoreToPlayTo);
+
+            setup.StartButton.onClick.Invoke();
+            Assert.Same(states.GameplayState, states.CurrentState);
+            Assert.True(main.GameModel.GameInProgress);
+            Assert.Equal((AppSettings.RoundOptions[2], 2, false), (main.GameModel.ScoreToPlayTo, main.GameModel.PlayerCount, main.GameModel.DoublingCube));
+            var saved = TestApp.Restart().AppSettings;
+            Assert.Equal((AIDifficulty.Hard, AppSettings.RoundOptions[2], 2, false), (saved.Difficulty, saved.ScoreToPlayTo, saved.PlayerCount, saved.DoublingCube));
+        }
+
+        [Fact]
+        public void CustomizedAvatarIsSavedAfterThePromptOnBackAndNamedThroughTheInputDialog()
+        {
+            var main = TestApp.Start(ScreenScenes.All);
+            var states = main.GameStateManager;
+            states.MainMenuStateInstance.UiController.Button_Play.onClick.Invoke();
+            states.GameSetupState.UiController.CustomizeButtons[1].onClick.Invoke();
+            var editor = states.CustomizeState.UiController;
+
+            editor.NameButton.onClick.Invoke();
+            var input = MessageBridge.Module<InputDialogModule>();
+            Assert.Contains("\"value\":\"Player 2\"", input.Shown);
+            input.Enter("Ann");
+            Host.RunFrames(1);
+            Assert.Equal("Ann", main.AppSettings.Player2Name);
+
+            editor.FeatureButtons.transform.GetChild(1).GetComponent<GameActionButton>().onClick.Invoke();
+            var locked = Enumerable.Range(0, 6).First(editor.IsLocked);
+            editor.OptionButtons.transform.GetChild(locked).GetComponent<GameActionButton>().onClick.Invoke();
+            var unlock = main.DialogStateManager.UnlockDialog;
+            Assert.Same(unlock, main.DialogStateManager.CurrentState);
+            Assert.Equal(Products.GetTitle(Products.UnlockAvatars), unlock.DialogController.TitleText.text);
+            unlock.DialogController.CloseButton.onClick.Invoke();
+
+            (editor.WorkingAvatar.IsMale ? editor.FemaleButton : editor.MaleButton).onClick.Invoke();
+            var avatar = editor.WorkingAvatar.AvatarCode;
+            Assert.NotEqual(avatar, main.AppSettings.Player2Avatar);
+            editor.BackButton.onClick.Invoke();
+            Assert.Same(states.CustomizeState, states.CurrentState);
+            main.DialogStateManager.QuestionDialog.DialogController.AcceptButton.onClick.Invoke();
+
+            Assert.Same(states.GameSetupState, states.CurrentState);
+            var saved = TestApp.Restart().AppSettings;
+            Assert.Equal((avatar, "Ann"), (saved.Player2Avatar, saved.Player2Name));
+        }
+
+        [Fact]
+        public void PickedBackgroundAndCheckersAreKeptAndALockedThemeIsSoldThroughTheUnlockDialog()
+        {
+            var main = TestApp.Start(ScreenScenes.All);
+            main.GameStateManager.MainMenuStateInstance.UiController.Button_Settings.onClick.Invoke();
+            var settings = main.GameStateManager.SettingsState.UiController;
+
+            settings.BackButtons[2].onClick.Invoke();
+            settings.PieceButtons[3].onClick.Invoke();
+            Assert.True(settings.BackButtons[2].transform.GetComponentInChildrenWithTag<AtlasImage>("star").enabled);
+            settings.BackRightButton.onClick.Invoke();
+            Assert.True(settings.BackButtons[3].transform.GetComponentInChildrenWithTag<AtlasImage>("lock").enabled);
+            settings.BackButtons[3].onClick.Invoke();
+
+            var unlock = main.DialogStateManager.UnlockDialog;
+            Assert.Same(unlock, main.DialogStateManager.CurrentState);
+            Assert.Equal(Products.GetTitle(Products.UnlockThemes), unlock.DialogController.TitleText.text);
+            MessageBridge.Module<StoreModule>().PayNextPurchase();
+            unlock.DialogController.PurchaseButton.onClick.Invoke();
+            Host.RunFrames(1);
+            Assert.False(settings.BackButtons[3].transform.GetComponentInChildrenWithTag<AtlasImage>("lock").enabled);
+            settings.BackButton.onClick.Invoke();
+            Assert.Same(main.GameStateManager.MainMenuStateInstance, main.GameStateManager.CurrentState);
+            var saved = TestApp.Restart().AppSettings;
+            Assert.Equal((2, 3, 0), (saved.Background, saved.Player1Piece, saved.Player2Piece));
+        }
+
+        [Fact]
+        public void StatisticsAreClearedOnlyWhenTheQuestionIsAccepted()
+        {
+            var main = TestApp.Start(ScreenScenes.All);
+            main.AppSettings.GamesPlayed = 4;
+            main.AppSettings.GamesWins = 3;
+            main.SaveSettings();
+            main.GameStateManager.MainMenuStateInstance.UiController.Button_Stats.onClick.Invoke();
+            var stats = main.GameStateManager.StatsState.UiController;
+            var question = main.DialogStateManager.QuestionDialog;
+            Assert.Equal("75%", stats.WonGamesRatioText.text);
+
+            stats.ResetButton.onClick.Invoke();
+            question.DialogController.RejectButton.onClick.Invoke();
+            Assert.Equal("4", stats.PlayedGamesCountText.text);
+            stats.ResetButton.onClick.Invoke();
+            question.DialogController.AcceptButton.onClick.Invoke();
+
+            Assert.Equal("0", stats.PlayedGamesCountText.text);
+            Assert.Equal(0, TestApp.Restart().AppSettings.GamesWins);
+        }
+
+        [Fact]
+        public void ReviewYesOpensTheStorePageAndNoOnlyCloses()
+        {
+            var main = TestApp.Start(ScreenScenes.All);
+            var menu = main.GameStateManager.MainMenuStateInstance.UiController;
+            var review = main.DialogStateManager.ReviewDialog;
+
+            menu.Button_Review.onClick.Invoke();
+            review.DialogController.NoButton.onClick.Invoke();
+            Assert.Null(main.DialogStateManager.CurrentState);
+            menu.Button_Review.onClick.Invoke();
+            review.DialogController.YesButton.onClick.Invoke();
+
+            Assert.Null(main.DialogStateManager.CurrentState);
+            Assert.Equal(new[] { "market://details?id=" + Application.identifier }, Application.OpenedURLs);
+        }
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using LORVIVIO.Backgammon;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in, Main and the services are process-wide, as on a phone: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Backgammon.Tests
+{
+    /// <summary>
+    /// Plays Unity's part for a test: a fresh player with the given scene contents, a new folder
+    /// for what the game saves, and the object carrying Main, started on the first frame.
+    /// </summary>
+    public static class TestApp
+    {
+        /// <summary>
+        /// The ad server stand-in the game's ad library reaches in a test that names none.
+        /// </summary>
+        private static readonly DalmelorServer.AdServer AdServer = new DalmelorServer.AdServer();
+
+        public static Main Start(params (string scene, Action build)[] scenes)
+        {
+            Host.Reset();
+            var folder = Path.Combine(Path.GetTempPath(), "backgammon-tests", Guid.NewGuid().ToString("N"));
+            Application.persistentDataPath = Path.Combine(folder, "data");
+            Application.temporaryCachePath = Path.Combine(folder, "cache");
+            Application.OpenedURLs.Clear();
+            if (Environment.GetEnvironmentVariable("DALMELOR_SERVER_URL") == null)
+            {
+                Environment.SetEnvironmentVariable("DALMELOR_SERVER_URL", AdServer.Url);
+            }
+            foreach (var (scene, build) in scenes)
+            {
+                Host.Scenes[scene] = build;
+            }
+            return Restart();
+        }
+
+        /// <summary>
+        /// Starts the game again in the same folders and scenes, as after the app was closed.
+        /// </summary>
+        public static Main Restart()
+        {
+            var scenes = new System.Collections.Generic.Dictionary<string, Action>(Host.Scenes);
+            var data = Application.persistentDataPath;
+            var cache = Application.temporaryCachePath;
+            Host.Reset();
+            foreach (var pair in scenes)
+            {
+                Host.Scenes[pair.Key] = pair.Value;
+            }
+            Application.persistentDataPath = data;
+            Application.temporaryCachePath = cache;
+            var main = new GameObject("Main").AddComponent<Main>();
+            Host.Frame();
+            return main;
+        }
+
+        /// <summary>
+        /// A child object with the component, under the parent (a root object when null).
+        /// </summary>
+        public static T Add<T>(Transform parent = null, string name = null) where T : Component
+        {
+            var go = new GameObject(name ?? typeof(T).Name);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// A button of that type with a Text child for its label, as the game's buttons are made.
+        /// </summary>
+        public static T Button<T>(Transform parent = null, string name = null) where T : UnityEngine.UI.Button
+        {
+            var button = Add<T>(parent, name);
+            Add<UnityEngine.UI.Text>(button.transform, "Label");
+            return button;
+        }
+    }
+}
