@@ -1,7 +1,12 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using LORVIVIO.Backgammon;
+using LORVIVIO.UI;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The engine stand-in, Main and the services are process-wide, as on a phone: one test at a time.
@@ -31,6 +36,7 @@ namespace Backgammon.Tests
             {
                 Environment.SetEnvironmentVariable("DALMELOR_SERVER_URL", AdServer.Url);
             }
+            Host.Scenes["MainMenu"] = () => Fill(Add<MainMenuUiController>());
             foreach (var (scene, build) in scenes)
             {
                 Host.Scenes[scene] = build;
@@ -74,11 +80,58 @@ namespace Backgammon.Tests
         /// <summary>
         /// A button of that type with a Text child for its label, as the game's buttons are made.
         /// </summary>
-        public static T Button<T>(Transform parent = null, string name = null) where T : UnityEngine.UI.Button
+        public static T Button<T>(Transform parent = null, string name = null) where T : Button
         {
             var button = Add<T>(parent, name);
-            Add<UnityEngine.UI.Text>(button.transform, "Label");
+            Add<Text>(button.transform, "Label");
             return button;
+        }
+
+        /// <summary>
+        /// Gives each unset object field of the game's component an object of its own below it, and
+        /// a list of components four, as a scene holds them: a button carries an image, a label and
+        /// the "star" and "lock" marks; a die its image.
+        /// </summary>
+        public static T Fill<T>(T component) where T : Component
+        {
+            if (component is Selectable || component is DiceController)
+            {
+                component.gameObject.AddComponent<AtlasImage>();
+            }
+            if (component is Selectable)
+            {
+                Add<Text>(component.transform, "Label");
+                Add<AtlasImage>(component.transform, "Star").gameObject.tag = "star";
+                Add<AtlasImage>(component.transform, "Lock").gameObject.tag = "lock";
+            }
+            var fields = component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
+                .Where(f => f.DeclaringType.Assembly == typeof(Main).Assembly && f.GetValue(component) == null);
+            foreach (var field in fields)
+            {
+                var type = field.FieldType;
+                var element = type.IsGenericType ? type.GetGenericArguments()[0] : null;
+                if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+                {
+                    field.SetValue(component, Child(component, type, field.Name));
+                }
+                else if (element != null && typeof(Component).IsAssignableFrom(element))
+                {
+                    var list = (IList)Activator.CreateInstance(type);
+                    for (var i = 0; i < 4; i++)
+                    {
+                        list.Add(Child(component, element, field.Name + i));
+                    }
+                    field.SetValue(component, list);
+                }
+            }
+            return component;
+        }
+
+        private static object Child(Component parent, Type type, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent.transform, false);
+            return type == typeof(GameObject) ? go : (object)Fill(go.AddComponent(type));
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using LORVIVIO.Backgammon;
 using LORVIVIO.Backgammon.GameLogic;
 using LORVIVIO.Backgammon.GameLogic.Data;
@@ -32,24 +31,30 @@ namespace Backgammon.Tests
         }
 
         /// <summary>
+        /// The gameplay screen, its dialogs and the game-over screen.
+        /// </summary>
+        public static readonly (string, Action)[] All =
+        {
+            ("QuestionDialog", () => TestApp.Fill(TestApp.Add<QuestionDialogController>())),
+            ("Gameplay", BuildGameplay),
+            ("GameOver", () => TestApp.Fill(TestApp.Add<GameOverUIController>())),
+            ("InitialRollDialog", () =>
+            {
+                var dialog = TestApp.Fill(TestApp.Add<InitialRollDialogController>());
+                foreach (var badge in new[] { dialog.Player1Order, dialog.Player2Order })
+                {
+                    TestApp.Add<Text>(badge.AddComponent<AtlasImage>().transform);
+                }
+            }),
+            ("ScoreDialog", () => TestApp.Fill(TestApp.Add<ScoreDialogController>()))
+        };
+
+        /// <summary>
         /// A new match entered as the setup screen's Play does, with the opening roll played.
         /// </summary>
         public static void StartMatch(int players, int scoreToPlayTo = 1)
         {
-            TestApp.Start(
-                ("MainMenu", () => Fill(TestApp.Add<MainMenuUiController>())),
-                ("QuestionDialog", () => Fill(TestApp.Add<QuestionDialogController>())),
-                ("Gameplay", BuildGameplay),
-                ("GameOver", () => Fill(TestApp.Add<GameOverUIController>())),
-                ("InitialRollDialog", () =>
-                {
-                    var dialog = Fill(TestApp.Add<InitialRollDialogController>());
-                    foreach (var badge in new[] { dialog.Player1Order, dialog.Player2Order })
-                    {
-                        TestApp.Add<Text>(badge.AddComponent<AtlasImage>().transform);
-                    }
-                }),
-                ("ScoreDialog", () => Fill(TestApp.Add<ScoreDialogController>())));
+            TestApp.Start(All);
             App.AppSettings.PlayerCount = players;
             App.AppSettings.ScoreToPlayTo = scoreToPlayTo;
             Model.NewGame();
@@ -135,8 +140,7 @@ namespace Backgammon.Tests
         {
             var ui = TestApp.Add<GameplayUIController>(null, "Gameplay");
             ui.Boards = Enumerable.Range(0, 8).Select(i => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero)).ToList();
-            Fill(ui);
-            ui.Board.gameObject.AddComponent<AtlasImage>();
+            TestApp.Fill(ui);
             ui.TutorialDim.SetActive(false);
             ui.CheckerButtonPrefab.gameObject.AddComponent<CanvasGroup>();
             foreach (var player in new[] { 1, 2 })
@@ -160,34 +164,9 @@ namespace Backgammon.Tests
                 TestApp.Button<GameActionButton>(ui.Fields.transform).transform.localPosition = new Vector3(10 * i, i < 12 ? 0 : 200);
                 TestApp.Add<Text>(TestApp.Add<AtlasImage>(ui.IndicatorsHolder.transform).transform);
             }
-            ui.Dice = Enumerable.Range(0, 4).Select(i => Fill(TestApp.Add<DiceController>(ui.DiceHolder.transform))).ToList();
+            ui.Dice = Enumerable.Range(0, 4).Select(i => TestApp.Fill(TestApp.Add<DiceController>(ui.DiceHolder.transform))).ToList();
             TestApp.Add<AtlasImage>(ui.Backgammon.transform, "Back").color = new Color(1, 1, 1, 0);
             TestApp.Add<AtlasImage>(ui.Backgammon.transform, "Title").color = new Color(1, 1, 1, 0);
-        }
-
-        /// <summary>
-        /// Gives each unset object field of the game's component an object of its own below it: a
-        /// button gets a label, a die its image.
-        /// </summary>
-        private static T Fill<T>(T component) where T : Component
-        {
-            if (component is Button)
-            {
-                TestApp.Add<Text>(component.transform, "Label");
-            }
-            if (component is DiceController)
-            {
-                component.gameObject.AddComponent<AtlasImage>();
-            }
-            var fields = component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)
-                .Where(f => f.DeclaringType.Assembly == typeof(Main).Assembly && f.GetValue(component) == null &&
-                            (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType)));
-            foreach (var field in fields)
-            {
-                var go = Holder(component, field.Name);
-                field.SetValue(component, field.FieldType == typeof(GameObject) ? go : (object)Fill(go.AddComponent(field.FieldType)));
-            }
-            return component;
         }
 
         private static GameObject Holder(Component parent, string name)

@@ -30,13 +30,7 @@ namespace Backgammon.Tests
         [Fact]
         public void SetupChoicesSurviveTheThemeScreenAndStartTheMatch()
         {
-            // The scenes a new match opens on, as the gameplay tests register them.
-            GameplayScenes.StartMatch(1);
-            foreach (var (name, build) in ScreenScenes.All)
-            {
-                Host.Scenes[name] = build;
-            }
-            var main = TestApp.Restart();
+            var main = TestApp.Start(ScreenScenes.All.Concat(GameplayScenes.All).ToArray());
             var states = main.GameStateManager;
             states.MainMenuStateInstance.UiController.Button_Play.onClick.Invoke();
             var setup = states.GameSetupState.UiController;

@@ -32,16 +32,12 @@ namespace LORVIVIO.Backgammon
         }
 
         /// <summary>
-        /// Resume shows only while a match left with Back is saved. A level built without the
-        /// menu's controllers (a run that never shows the menu) has no button to show.
+        /// Resume shows only while a match left with Back is saved.
         /// </summary>
         public override void OnEnter(BaseGameState previousState, object data)
         {
             base.OnEnter(previousState, data);
-            if (UiController != null)
-            {
-                UiController.Button_Resume.gameObject.SetActive(Settings.SavedGame != null);
-            }
+            UiController.Button_Resume.gameObject.SetActive(Settings.SavedGame != null);
         }
 
         public override void OnAction(GameAction gameAction, object data)
