@@ -24,7 +24,11 @@ public static class Program
             System.Environment.SetEnvironmentVariable("DALMELOR_SERVER_URL", adServer.Url);
 
             new GameObject("Main").AddComponent<LORVIVIO.Backgammon.Main>();
-            Host.RunFrames(300);
+            for (int frame = 0; frame < 300; frame++)
+            {
+                Host.Frame();
+                System.Threading.Thread.Sleep(16);
+            }
         }
 
         Debug.Log("Current screen: " + LORVIVIO.Backgammon.Main.Instance.GameStateManager.CurrentState.Tag);
