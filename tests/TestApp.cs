@@ -134,4 +134,35 @@ namespace Backgammon.Tests
             return type == typeof(GameObject) ? go : (object)Fill(go.AddComponent(type));
         }
     }
+
+    /// <summary>
+    /// A test class with an ad server stand-in of its own, which the game's Dalmelor library
+    /// reaches while the test runs.
+    /// </summary>
+    public abstract class AdServerTests : IDisposable
+    {
+        protected const string ServerSetting = "DALMELOR_SERVER_URL";
+
+        protected readonly DalmelorServer.AdServer Server = new DalmelorServer.AdServer();
+
+        protected AdServerTests()
+        {
+            Environment.SetEnvironmentVariable(ServerSetting, Server.Url);
+        }
+
+        public virtual void Dispose()
+        {
+            Environment.SetEnvironmentVariable(ServerSetting, null);
+            Server.Dispose();
+        }
+
+        /// <summary>
+        /// Runs frames while the library's worker threads talk to the server, until the condition
+        /// holds.
+        /// </summary>
+        protected static bool Until(Func<bool> condition)
+        {
+            return Host.RunUntil(() => { System.Threading.Thread.Sleep(2); return condition(); }, 3000);
+        }
+    }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Advertising.Backgammon;
 using DalmelorServer;
 using Firebase.Analytics;
@@ -21,20 +20,12 @@ namespace Backgammon.Tests
     /// Ads through the native ad networks stand-in, with the backend's mediation order from the
     /// ad server stand-in by way of the Dalmelor session; and the analytics queue.
     /// </summary>
-    public class AdsTests : IDisposable
+    public class AdsTests : AdServerTests
     {
-        private readonly AdServer _server = new AdServer();
-
-        public AdsTests()
+        public override void Dispose()
         {
-            Environment.SetEnvironmentVariable("DALMELOR_SERVER_URL", _server.Url);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("DALMELOR_SERVER_URL", null);
             AdNetworksModule.Unfilled.Clear();
-            _server.Dispose();
+            base.Dispose();
         }
 
         private static InterstitialAdController Interstitials
@@ -87,7 +78,7 @@ namespace Backgammon.Tests
         public void ProviderSelectionDropsTheLoadedAdAndLimitsTheNetworksUsed()
         {
             ProviderSelectorDialogController dialog = null;
-            _server.MediationJson = Order("IronSource");
+            Server.MediationJson = Order("IronSource");
             var main = TestApp.Start(("DebugProviderSelector", () => dialog = BuildDialog()));
             Assert.True(Until(InterstitialReady));
 
@@ -141,13 +132,6 @@ namespace Backgammon.Tests
             return Interstitials.IsInterstitialAvailable(InterstitialAdZone.EndRound);
         }
 
-        /// <summary>
-        /// Runs frames while the Dalmelor library's worker threads talk to the server.
-        /// </summary>
-        private static bool Until(Func<bool> condition)
-        {
-            return Host.RunUntil(() => { Thread.Sleep(2); return condition(); }, 3000);
-        }
 
         private static string Order(params string[] providerIds)
         {
@@ -156,7 +140,7 @@ namespace Backgammon.Tests
 
         private Main StartWithOrder(params string[] interstitialOrder)
         {
-            _server.MediationJson = Order(interstitialOrder);
+            Server.MediationJson = Order(interstitialOrder);
             return TestApp.Start();
         }
 

@@ -22,38 +22,24 @@ namespace Backgammon.Tests
     /// The game's ad-server library (Dalmelor) against the server stand-in: the session, the
     /// promos with their cache, and the cross-promotion dialog.
     /// </summary>
-    public class DalmelorTests : IDisposable
+    public class DalmelorTests : AdServerTests
     {
-        private const string ServerSetting = "DALMELOR_SERVER_URL";
-
-        private readonly AdServer _server = new AdServer();
         private Button _promoButton;
         private Transform _promoPages;
         private GameObject _homepage;
 
-        public DalmelorTests()
-        {
-            Environment.SetEnvironmentVariable(ServerSetting, _server.Url);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable(ServerSetting, null);
-            _server.Dispose();
-        }
-
         [Fact]
         public void SessionWithTheServerHasAValidIdAndHandsItsMediationConfigToTheGame()
         {
-            _server.MediationJson = "{\"interstitial\":{\"providers\":[{\"AdMediationProviderMetaData\":{\"ProviderId\":\"vungle\"}}]}}";
+            Server.MediationJson = "{\"interstitial\":{\"providers\":[{\"AdMediationProviderMetaData\":{\"ProviderId\":\"vungle\"}}]}}";
             TestApp.Start();
 
             // The ads try the networks in the config's order: Vungle first.
             var interstitials = AdManager.Instance.Providers[AdType.Interstiatial];
             Assert.True(Until(() => AdManager.Instance.InterstitialAdController.ProviderSelector.SelectNext(interstitials, null) is VungleInterstitialAdProvider));
             Assert.True(DalmelorLib.IsSessionReady);
-            Assert.Equal(_server.Sessions.Last(), DalmelorLib.GetSessionId());
-            Assert.Contains("appkey=backgammon-googleplay-staging", _server.Requests.First());
+            Assert.Equal(Server.Sessions.Last(), DalmelorLib.GetSessionId());
+            Assert.Contains("appkey=backgammon-googleplay-staging", Server.Requests.First());
         }
 
         [Fact]
@@ -68,12 +54,12 @@ namespace Backgammon.Tests
             Main.Instance.GameStateManager.FireAction(GameAction.Grid);
             Host.RunFrames(5);
             Assert.Equal(1, _promoPages.childCount);
-            Assert.True(Until(() => _server.Requests.Any(r => r.Contains("promo=7&action=view"))));
+            Assert.True(Until(() => Server.Requests.Any(r => r.Contains("promo=7&action=view"))));
 
             _promoButton.onClick.Invoke();
             Assert.Equal(new[] { "market://details?id=com.example.game7" }, Application.OpenedURLs);
             Assert.Null(Main.Instance.DialogStateManager.CurrentState);
-            Assert.True(Until(() => _server.Requests.Any(r => r.Contains("promo=7&action=click"))));
+            Assert.True(Until(() => Server.Requests.Any(r => r.Contains("promo=7&action=click"))));
         }
 
         [Fact]
@@ -114,9 +100,9 @@ namespace Backgammon.Tests
             TestApp.Start();
             Assert.True(Until(() => Cached(7)));
 
-            _server.Promos.Clear();
+            Server.Promos.Clear();
             TestApp.Restart();
-            Assert.True(Until(() => _server.Requests.Count(r => r.StartsWith("/promo?")) >= 2));
+            Assert.True(Until(() => Server.Requests.Count(r => r.StartsWith("/promo?")) >= 2));
             PromoResult promo = DalmelorPromoLib.GetReadyPromoResults().Single();
             Assert.Equal(7, promo.id);
             Assert.Equal(AdServer.Png(1040, 630), promo.landscapeImageBytes);
@@ -150,13 +136,6 @@ namespace Backgammon.Tests
             Assert.Equal(new[] { "http://www.studio-home.example" }, Application.OpenedURLs);
         }
 
-        /// <summary>
-        /// Runs frames while the library's worker threads talk to the server, until the condition holds.
-        /// </summary>
-        private static bool Until(Func<bool> condition)
-        {
-            return Host.RunUntil(() => { Thread.Sleep(2); return condition(); }, 3000);
-        }
 
         /// <summary>
         /// Whether the promo is ready and saved in the promo cache.
@@ -174,7 +153,7 @@ namespace Backgammon.Tests
 
         private void AddPromo(long id, byte[] landscapeImage)
         {
-            _server.Promos.Add(new AdServer.Promo
+            Server.Promos.Add(new AdServer.Promo
             {
                 Id = id, MarketId = "com.example.game" + id, GridImage = AdServer.Png(256, 256), LandscapeImage = landscapeImage,
                 LandscapeButton = "{\"rect\":[700,500,300,100],\"textColor\":\"fff\",\"buttonColor1\":\"393\"}",
