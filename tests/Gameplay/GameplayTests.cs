@@ -74,6 +74,26 @@ namespace Backgammon.Tests
         }
 
         [Fact]
+        public void TheTurnPassesToTheAiAfterAShortPause()
+        {
+            StartMatch(1);
+            Assert.True(Pump(() =>
+            {
+                if (!Ui.Animating && (Model.modelState == ModelState.WaitForMove || Model.modelState == ModelState.DiceRoll && !Model.IsAiTurn))
+                {
+                    MoveOne();
+                }
+                return Model.modelState == ModelState.LastMoveDelay;
+            }));
+            var position = new GameModelState(Model.gameState);
+
+            Host.RunFrames(4, 0.1f);
+            Assert.Equal(ModelState.LastMoveDelay, Model.modelState);
+            Assert.True(AwaitHuman());
+            Assert.NotEqual(position, Model.gameState);
+        }
+
+        [Fact]
         public void ADoubleCanBeWithdrawnOrOfferedAndDropped()
         {
             StartMatch(2, 3);

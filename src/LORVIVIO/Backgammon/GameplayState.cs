@@ -1,5 +1,6 @@
 namespace LORVIVIO.Backgammon
 {
+    using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using LORVIVIO.Backgammon.DialogState;
@@ -25,7 +26,7 @@ namespace LORVIVIO.Backgammon
         private List<List<Move>> chains;
 
         /// <summary>
-        /// The animation of the double or celebration the model is in has been played.
+        /// The animation of the double or celebration, or the pause, the model is in has been played.
         /// </summary>
         private bool animated;
 
@@ -174,8 +175,6 @@ namespace LORVIVIO.Backgammon
                     DialogStateManager.OpenDialog(DialogStateManager.InitialRollDialog);
                     break;
                 case ModelState.DisplayWhoFirst:
-                case ModelState.SwitchToNextPlayer:
-                case ModelState.LastMoveDelay:
                 case ModelState.AiTakeDouble:
                 case ModelState.AiDropDouble:
                     GameModel.DoNext();
@@ -191,12 +190,20 @@ namespace LORVIVIO.Backgammon
                 case ModelState.AnimateDouble:
                 case ModelState.GammonCelebration:
                 case ModelState.BackgammonCelebration:
-                    // These animations end with GamePlayDoNext in the same model state.
+                case ModelState.SwitchToNextPlayer:
+                case ModelState.LastMoveDelay:
+                    // These animations, and the pause in which the last move stays in sight
+                    // before the turn passes, end with GamePlayDoNext in the same model state.
                     if (animated)
                     {
                         animated = false;
                         GameModel.DoNext();
                         Act();
+                    }
+                    else if (GameModel.modelState == ModelState.SwitchToNextPlayer || GameModel.modelState == ModelState.LastMoveDelay)
+                    {
+                        animated = true;
+                        UiController.StartCoroutine(Pause());
                     }
                     else if (GameModel.modelState == ModelState.AnimateDouble)
                     {
@@ -249,6 +256,12 @@ namespace LORVIVIO.Backgammon
             UiController.RollButton.gameObject.SetActive(false);
             UiController.DoubleButton.gameObject.SetActive(false);
             UiController.StartCoroutine(UiController.Roll());
+        }
+
+        private static IEnumerator Pause()
+        {
+            yield return new UnityEngine.WaitForSeconds(0.5f);
+            Main.Instance.GameStateManager.FireAction(GameAction.GamePlayDoNext);
         }
 
         /// <summary>
