@@ -274,6 +274,12 @@ public class CustomizeUIController : StateControllerUiBehaviour
 			// Unlock buttons are hidden for every slot on each refresh.
 			unlockButton.gameObject.SetActive(false);
 
+			// The slots hidden above are left as they are.
+			if (!button.gameObject.activeSelf)
+			{
+				continue;
+			}
+
 			UIUtil.GetComponentsInChildrenWithTag<AtlasImage>(button, "star").ToList().ForEach(c =>
 			{
 				c.gameObject.SetActive(IsLocked(i));

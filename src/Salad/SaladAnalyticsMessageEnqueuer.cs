@@ -24,11 +24,12 @@ namespace Salad
 		}
 		
 		/// <summary>
-		/// Sets the flag only; queued messages are sent when the next message is added.
+		/// Sends the messages queued until now; later ones go out as they are added.
 		/// </summary>
 		public void OnAnalyticsInitialized()
 		{
 			_wasAnalyticsInitialized = true;
+			TryExecutingEnqueuedMessages();
 		}
 		
 		public void AddNewAnalyticsMessageAndTryExecuting(AnalyticsMessageBase newMessage)

@@ -61,15 +61,13 @@ namespace Backgammon.Tests
         }
 
         [Fact]
-        public void AFailedOrSilentNetworkGivesWayToTheNextInOrder()
+        public void AFailedNetworkGivesWayAtOnceToTheNextInOrder()
         {
-            // Vungle's provider does not listen for a failed load, so its load runs out its time.
             AdNetworksModule.Unfilled.UnionWith(new[] { "VungleEndpoint", "LeadboltEndpoint" });
             StartWithOrder("Vungle", "Leadbolt", "IronSource");
-            Assert.True(Until(() => Sent("loadAd").Length == 1));
+            Assert.True(Until(() => Sent("loadAd").Length > 0));
 
-            Host.RunFrames(59, 1f);
-            Assert.Single(Sent("loadAd"));
+            // Well within the load's 60 seconds.
             Assert.True(Host.RunUntil(InterstitialReady, 5, 1f));
             Assert.Equal(new[] { "VungleEndpoint", "LeadboltEndpoint", "IronSourceEndpoint" }, Sent("loadAd"));
         }
@@ -102,8 +100,9 @@ namespace Backgammon.Tests
             SaladAnalytics.Initialize();
             SaladAnalytics.Instance.InterstitialAd.OnInterstitialEvent("VungleEndpoint", "LoadAd");
             SaladAnalytics.Instance.GridPromos.LargeAdImpression("com.example.game", 7);
-            Host.Frame();
             Assert.Empty(FirebaseAnalytics.Logged);
+            Host.Frame();
+            Assert.Equal(2, FirebaseAnalytics.Logged.Count);
 
             SaladAnalytics.Instance.GridPromos.LORVIVIOHomepageClick();
             Assert.Equal(new[]

@@ -1,12 +1,16 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using LORVIVIO.Backgammon.GameLogic;
 using LORVIVIO.Backgammon.GameLogic.Data;
+using LORVIVIO.Backgammon.GameLogic.Players;
 using Xunit;
 
 namespace Backgammon.Tests
 {
     /// <summary>
-    /// Scoring and the Crawford round through GameModel.DoNext, in a match against the AI.
+    /// Scoring and the Crawford round through GameModel.DoNext, in a match against the AI, and the
+    /// AI's level.
     /// </summary>
     public class GameModelTests
     {
@@ -69,6 +73,23 @@ namespace Backgammon.Tests
         }
 
         [Fact]
+        public void ASecondRoundsScoreIsItsWinnersAlone()
+        {
+            var main = TestApp.Start();
+            main.AppSettings.ScoreToPlayTo = 5;
+            var model = main.GameModel;
+            model.NewGame();
+            model.gameState.DroppingPlayer = 1;
+            model.EndGame();
+            model.NewRound();
+            model.gameState.DroppingPlayer = 2;
+            model.EndGame();
+
+            Assert.Equal((1, 1), (model.GameScore.FirstPlayerScore, model.GameScore.SecondPlayerScore));
+            Assert.Equal((1, 0), (model.GameScore.FirstPlayerCurrentRoundScore, model.GameScore.SecondPlayerCurrentRoundScore));
+        }
+
+        [Fact]
         public void TheCrawfordRoundComesOnceAndTheAiDoesNotDoubleInIt()
         {
             var main = TestApp.Start();
@@ -89,6 +110,31 @@ namespace Backgammon.Tests
                 model.DoNext();
                 Assert.Equal(crawford ? ModelState.DiceRoll : ModelState.TakeOrDrop, model.modelState);
             }
+        }
+
+        [Fact]
+        public void ExpertRepeatsItsOpeningMovesAndEasyPlaysOthers()
+        {
+            var main = TestApp.Start();
+            var rolls = from a in Enumerable.Range(1, 6) from b in Enumerable.Range(a + 1, 6 - a) select new List<int> { a, b };
+            var played = new List<string>();
+            foreach (var level in new[] { AIDifficulty.Expert, AIDifficulty.Expert, AIDifficulty.Easy })
+            {
+                main.AppSettings.Difficulty = level;
+                main.GameModel.NewGame();
+                var state = main.GameModel.gameState;
+                state.CurrentPlayer = 2;
+                played.Add(string.Join(" ", rolls.Select(dice =>
+                {
+                    state.DiceHops = dice;
+                    return string.Join(",", main.GameModel.ai.GetMoveChain(state).Select(m => m.From + "-" + m.To));
+                })));
+            }
+
+            // Expert always plays the best chain; Easy another three turns in four, so over 15
+            // rolls it all but surely differs.
+            Assert.Equal(played[0], played[1]);
+            Assert.NotEqual(played[0], played[2]);
         }
     }
 }

@@ -98,11 +98,35 @@ namespace Backgammon.Tests
         }
 
         [Fact]
+        public void TheHairsSecondPageShowsThreeOptionsAndReopensOnThatPage()
+        {
+            var main = TestApp.Start(ScreenScenes.All);
+            var states = main.GameStateManager;
+            states.MainMenuStateInstance.UiController.Button_Play.onClick.Invoke();
+            states.GameSetupState.UiController.CustomizeButtons[0].onClick.Invoke();
+            var editor = states.CustomizeState.UiController;
+            var hair = editor.FeatureButtons.transform.GetChild(6).GetComponent<GameActionButton>();
+
+            hair.onClick.Invoke();
+            editor.RightButton.onClick.Invoke();
+            editor.OptionButtons.transform.GetChild(0).GetComponent<GameActionButton>().onClick.Invoke();
+            hair.onClick.Invoke();
+
+            Assert.Equal(1L, editor.CurrentPage);
+            Assert.Equal((true, false), (editor.LeftButton.GetComponent<AtlasImage>().enabled, editor.RightButton.GetComponent<AtlasImage>().enabled));
+            Assert.Equal(new[] { true, true, true, false, false, false }, Enumerable.Range(0, 6).Select(i => editor.OptionButtons.transform.GetChild(i).gameObject.activeSelf));
+        }
+
+        [Fact]
         public void PickedBackgroundAndCheckersAreKeptAndALockedThemeIsSoldThroughTheUnlockDialog()
         {
             var main = TestApp.Start(ScreenScenes.All);
             main.GameStateManager.MainMenuStateInstance.UiController.Button_Settings.onClick.Invoke();
             var settings = main.GameStateManager.SettingsState.UiController;
+            // A fresh install gives player 2 a checker of its own.
+            var marker = settings.PieceButtons[1].transform.GetComponentInChildrenWithTag<AtlasImage>("star");
+            Assert.True(marker.enabled);
+            Assert.Equal("checker-sel2", marker.sprite.name);
 
             settings.BackButtons[2].onClick.Invoke();
             settings.PieceButtons[3].onClick.Invoke();

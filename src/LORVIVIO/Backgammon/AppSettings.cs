@@ -22,6 +22,7 @@ namespace LORVIVIO.Backgammon
         {
             Player1Name = "Player 1";
             Player2Name = "Player 2";
+            Player2Piece = 1;
             ScoreToPlayTo = RoundOptions[0];
             PlayerCount = 1;
             DoublingCube = true;

@@ -623,7 +623,7 @@ namespace LORVIVIO.Backgammon.GameLogic
             {
                 // The AI always plays side 2. TrainData must be set before NewGame or
                 // LoadSettings, since the network is built from it.
-                ai = new TDPlayer2("TD AI", 2, new NeuralNetwork(TrainData));
+                ai = new TDPlayer2("TD AI", 2, new NeuralNetwork(TrainData)) { Difficulty = aiDifficulty };
                 aiPlayerIndex = 2;
             }
             else {

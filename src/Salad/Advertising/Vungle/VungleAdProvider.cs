@@ -16,9 +16,8 @@ namespace Salad.Advertising.Vungle
         {
             PlacementId = placementId;
             VungleEndpoint = vungleEndPoint;
-            // Only AdReady and AdClosed are bound. AdNotReady is public, but no endpoint event is
-            // attached to it here.
             VungleEndpoint.AdReady += AdReady;
+            VungleEndpoint.AdNotReady += AdNotReady;
             VungleEndpoint.AdClosed += AdEnded;
         }
 

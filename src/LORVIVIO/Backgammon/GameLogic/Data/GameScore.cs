@@ -13,7 +13,7 @@ namespace LORVIVIO.Backgammon.GameLogic.Data {
         public int SecondPlayerScore { get; set; }
 
         /// <summary>
-        /// Points the winner took in the last round.
+        /// Points each player took in the round in play: the winner's once it ends, 0 otherwise.
         /// </summary>
         [DataMember]
         public int FirstPlayerCurrentRoundScore { get; set; }
@@ -38,6 +38,8 @@ namespace LORVIVIO.Backgammon.GameLogic.Data {
 
         public void NewRound() {
             CurrentRoundStats = new RoundStats();
+            FirstPlayerCurrentRoundScore = 0;
+            SecondPlayerCurrentRoundScore = 0;
         }
     }
 }

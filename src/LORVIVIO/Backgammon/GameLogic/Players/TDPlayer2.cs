@@ -1,11 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using LORVIVIO.Backgammon.GameLogic.Data;
 
 namespace LORVIVIO.Backgammon.GameLogic.Players {
     /// <summary>
-    /// Plays the move chain whose final position the network rates best, and handles the cube with
-    /// fixed win-chance thresholds.
+    /// Plays the move chain whose final position the network rates best, below Expert now and then
+    /// another, and handles the cube with fixed win-chance thresholds.
     /// </summary>
     public class TDPlayer2 : AIPlayer {
         private const double ProposeDoublingChance = 0.7;
@@ -13,6 +14,13 @@ namespace LORVIVIO.Backgammon.GameLogic.Players {
 
         private readonly int playerIndex;
         private readonly NeuralNetwork network;
+        private readonly Random random = new Random();
+
+        /// <summary>
+        /// The match's level. Below Expert a turn plays another of the rated chains, at random, a
+        /// quarter of the time for each level down: Hard one turn in four, Easy three in four.
+        /// </summary>
+        public AIDifficulty Difficulty = AIDifficulty.Expert;
 
         /// <summary>
         /// name is only a label and is not kept.
@@ -24,7 +32,13 @@ namespace LORVIVIO.Backgammon.GameLogic.Players {
 
         public override List<Move> GetMoveChain(GameModelState state) {
             double winChance;
-            return FindBestChain(state, out winChance);
+            var chains = new List<List<Move>>();
+            var best = FindBestChain(state, out winChance, chains);
+            if (chains.Count > 1 && random.NextDouble() < (AIDifficulty.Expert - Difficulty) / 4.0) {
+                chains.Remove(best);
+                return chains[random.Next(chains.Count)];
+            }
+            return best;
         }
 
         /// <summary>
@@ -47,9 +61,9 @@ namespace LORVIVIO.Backgammon.GameLogic.Players {
         /// <summary>
         /// The chain the player to move rates best, with that rating. Applies the standard rule:
         /// only chains that play the most dice count, and when just one of two different dice can be
-        /// played, the higher one.
+        /// played, the higher one. Each chain that counts is added to rated, when given.
         /// </summary>
-        private List<Move> FindBestChain(GameModelState state, out double winChance) {
+        private List<Move> FindBestChain(GameModelState state, out double winChance, List<List<Move>> rated = null) {
             var chains = new Dictionary<GameModelState, List<Move>>();
             PossibleMoves.GetAllPossibleChains(new GameModelState(state), new List<Move>(), ref chains);
 
@@ -64,6 +78,7 @@ namespace LORVIVIO.Backgammon.GameLogic.Players {
             winChance = double.MinValue;
             foreach (var candidate in candidates) {
                 var chance = network.GetWinChance(candidate.Key, state.CurrentPlayer);
+                rated?.Add(candidate.Value);
                 if (chance > winChance) {
                     winChance = chance;
                     best = candidate.Value;
