@@ -69,7 +69,9 @@ public class GameplayUIController : StateControllerUiBehaviour {
 
     protected override void Awake() {
         base.Awake();
-        BackButton.RegisterClick(GameAction.BackButton);
+        // In the tutorial, Back leaves it, and a tap on it goes on from a step that explains.
+        BackButton.RegisterClick(Settings.PlayingTutorial ? GameAction.TutorialQuit : GameAction.BackButton);
+        Tutorial.GetComponent<GameActionButton>().RegisterClick(GameAction.GamePlayContinue);
         RollButton.RegisterClick(GameAction.GamePlayRoll);
         Home1.GetComponent<GameActionButton>().RegisterClick(GameAction.GamePlayHome);
         Home2.GetComponent<GameActionButton>().RegisterClick(GameAction.GamePlayHome);

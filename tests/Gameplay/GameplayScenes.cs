@@ -94,7 +94,7 @@ namespace Backgammon.Tests
         /// </summary>
         public static void MoveOne()
         {
-            if (Model.modelState == ModelState.DiceRoll)
+            if (Ui.RollButton.gameObject.activeSelf)
             {
                 Ui.RollButton.onClick.Invoke();
             }
@@ -141,7 +141,7 @@ namespace Backgammon.Tests
             var ui = TestApp.Add<GameplayUIController>(null, "Gameplay");
             ui.Boards = Enumerable.Range(0, 8).Select(i => Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero)).ToList();
             TestApp.Fill(ui);
-            ui.TutorialDim.SetActive(false);
+            ui.Tutorial.AddComponent<GameActionButton>();
             ui.CheckerButtonPrefab.gameObject.AddComponent<CanvasGroup>();
             foreach (var player in new[] { 1, 2 })
             {

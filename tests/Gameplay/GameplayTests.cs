@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using LORVIVIO;
 using LORVIVIO.Backgammon;
 using LORVIVIO.Backgammon.GameLogic.Data;
 using LORVIVIO.StateManagement;
@@ -91,6 +93,77 @@ namespace Backgammon.Tests
             Assert.Equal(ModelState.LastMoveDelay, Model.modelState);
             Assert.True(AwaitHuman());
             Assert.NotEqual(position, Model.gameState);
+        }
+
+        [Fact]
+        public void TheTutorialGoesFromHelpToItsEndWithTheBoardsButtons()
+        {
+            TestApp.Start(All);
+            Object.FindObjectOfType<MainMenuUiController>().Button_Help.onClick.Invoke();
+            Object.FindObjectOfType<QuestionDialogController>().AcceptButton.onClick.Invoke();
+            Assert.True(InGameplay && Ui.TutorialDim.activeSelf && Ui.Tutorial.activeSelf);
+            var tap = Ui.Tutorial.GetComponent<GameActionButton>();
+            var shown = new List<TutorialStep>();
+            var acted = new List<TutorialStep>();
+
+            while (InGameplay)
+            {
+                Assert.True(Pump(() => Model.TutorialPaused || !Ui.Animating && (Ui.RollButton.gameObject.activeSelf ||
+                    Ui.DoubleButton.gameObject.activeSelf || Model.modelState == ModelState.WaitForMove)));
+                var step = Model.CurrentFlow;
+                Assert.Equal(LORVIVIOLocalization.GetLocalizedText("Tutorial/" + step), Ui.Bubble.Text.text);
+                shown.Add(step);
+                if (!Model.TutorialPaused)
+                {
+                    // An acting step waits for its action: neither time nor a tap goes on.
+                    tap.onClick.Invoke();
+                    Host.RunFrames(10, 0.1f);
+                    Assert.Equal(step, Model.CurrentFlow);
+                    acted.Add(step);
+                    if (Ui.DoubleButton.gameObject.activeSelf)
+                    {
+                        Ui.DoubleButton.onClick.Invoke();
+                        Object.FindObjectOfType<QuestionDialogController>().AcceptButton.onClick.Invoke();
+                        continue;
+                    }
+                    MoveOne();
+                    continue;
+                }
+                tap.onClick.Invoke();
+            }
+
+            Assert.Same(App.GameStateManager.MainMenuStateInstance, App.GameStateManager.CurrentState);
+            Assert.False(App.AppSettings.PlayingTutorial);
+            Assert.Equal(System.Enum.GetValues<TutorialStep>().Skip(1), shown.Distinct());
+            Assert.Equal(new[]
+            {
+                TutorialStep.InitRoll, TutorialStep.MoveChecker, TutorialStep.GetPiecesOffTheBar, TutorialStep.MovePiecesFromTheBar1,
+                TutorialStep.Double, TutorialStep.RollingDiece2, TutorialStep.BearingOffPieces1
+            }, acted.Distinct());
+        }
+
+        [Fact]
+        public void QuittingTheTutorialHalfWaySavesNoMatchAndCountsNothing()
+        {
+            TestApp.Start(All);
+            var settings = App.AppSettings;
+            var statistics = new System.Func<int[]>(() => new[]
+            {
+                settings.GamesPlayed, settings.GamesWins, settings.RoundsPlayed, settings.RoundsWins, settings.Doubles, settings.Gammons,
+                settings.Backgammons
+            });
+            var before = statistics();
+            Object.FindObjectOfType<MainMenuUiController>().Button_Help.onClick.Invoke();
+            Object.FindObjectOfType<QuestionDialogController>().AcceptButton.onClick.Invoke();
+            MoveOne();
+            Assert.True(Pump(() => Model.TutorialPaused));
+
+            Ui.BackButton.onClick.Invoke();
+            Assert.Same(App.GameStateManager.MainMenuStateInstance, App.GameStateManager.CurrentState);
+            Assert.False(settings.PlayingTutorial);
+            Assert.Null(settings.SavedGame);
+            Assert.False(Object.FindObjectOfType<MainMenuUiController>().Button_Resume.gameObject.activeSelf);
+            Assert.Equal(before, statistics());
         }
 
         [Fact]

@@ -9,6 +9,7 @@ namespace LORVIVIO.Backgammon
     using LORVIVIO.Backgammon.GameState;
     using LORVIVIO.Backgammon.Scenes;
     using LORVIVIO.StateManagement;
+    using UnityEngine;
     using UnityEngine.UI;
 
     /// <summary>
@@ -29,6 +30,12 @@ namespace LORVIVIO.Backgammon
         /// The animation of the double or celebration, or the pause, the model is in has been played.
         /// </summary>
         private bool animated;
+
+        /// <summary>
+        /// The tutorial's script, and the rolls made in its current step.
+        /// </summary>
+        private TutorialScript script;
+        private int rolls;
 
         public GameplayState(BackgammonGameStateManager stateManager, BackgammonDialogStateManager dialogStateManager)
             : base(stateManager, dialogStateManager)
@@ -76,6 +83,17 @@ namespace LORVIVIO.Backgammon
             base.OnEnter(previousState, data);
             UiController.Board.GetComponent<Image>().sprite = UiController.Boards[Settings.Background];
             animated = false;
+            UiController.TutorialDim.SetActive(Settings.PlayingTutorial);
+            UiController.Tutorial.SetActive(Settings.PlayingTutorial);
+            UiController.Bubble.gameObject.SetActive(Settings.PlayingTutorial);
+            if (Settings.PlayingTutorial)
+            {
+                script = JsonUtility.FromJson<TutorialScript>(Resources.Load<TextAsset>("Tutorial").text);
+                rolls = 0;
+                // The buttons a step asks for stand above the dim.
+                UiController.RollButton.transform.SetParent(UiController.TutorialDim.transform);
+                UiController.DoubleButton.transform.SetParent(UiController.TutorialDim.transform);
+            }
             UiController.UpdateBoardState();
             if (Settings.Rolling)
             {
@@ -95,7 +113,9 @@ namespace LORVIVIO.Backgammon
                     Act();
                     break;
                 case GameAction.GamePlayRoll:
-                    if (GameModel.modelState == ModelState.DiceRoll && !GameModel.IsAiTurn)
+                    // It shows while the human is to roll; in the tutorial, only in a step that
+                    // asks for the roll, the opening roll too.
+                    if (UiController.RollButton.gameObject.activeSelf)
                     {
                         Roll();
                     }
@@ -156,6 +176,20 @@ namespace LORVIVIO.Backgammon
                     Main.Instance.SaveSettings();
                     ChangeState(GameStateManager.MainMenuStateInstance);
                     break;
+                case GameAction.GamePlayContinue:
+                    if (GameModel.TutorialPaused && GameModel.CurrentFlow == TutorialStep.Finish)
+                    {
+                        QuitTutorial();
+                    }
+                    else if (GameModel.TutorialPaused)
+                    {
+                        NextStep();
+                        Act();
+                    }
+                    break;
+                case GameAction.TutorialQuit:
+                    QuitTutorial();
+                    break;
             }
         }
 
@@ -167,12 +201,20 @@ namespace LORVIVIO.Backgammon
             selected = -1;
             UiController.RollButton.gameObject.SetActive(GameModel.modelState == ModelState.DiceRoll && !GameModel.IsAiTurn);
             UiController.DoubleButton.gameObject.SetActive(CanDouble);
+            if (Settings.PlayingTutorial && Tutor())
+            {
+                return;
+            }
             switch (GameModel.modelState)
             {
                 case ModelState.InitialRoll:
                     // The dialog shows this roll, and on equal dice rolls the model again itself.
-                    GameModel.DoNext();
-                    DialogStateManager.OpenDialog(DialogStateManager.InitialRollDialog);
+                    // The tutorial's opening roll waits for the Roll button instead.
+                    if (!Settings.PlayingTutorial)
+                    {
+                        GameModel.DoNext();
+                        DialogStateManager.OpenDialog(DialogStateManager.InitialRollDialog);
+                    }
                     break;
                 case ModelState.DisplayWhoFirst:
                 case ModelState.AiTakeDouble:
@@ -255,12 +297,95 @@ namespace LORVIVIO.Backgammon
         {
             UiController.RollButton.gameObject.SetActive(false);
             UiController.DoubleButton.gameObject.SetActive(false);
+            if (Settings.PlayingTutorial)
+            {
+                RollTutorialDice();
+            }
             UiController.StartCoroutine(UiController.Roll());
+        }
+
+        /// <summary>
+        /// The tutorial's step of the match: once the player has done what the current step asks,
+        /// the next step; its text, and the buttons it asks for. A step that only explains holds
+        /// the match until a tap goes on; true while it does.
+        /// </summary>
+        private bool Tutor()
+        {
+            var action = Step.Action;
+            if (action == "Roll" && GameModel.modelState == ModelState.WaitForMove && !GameModel.IsAiTurn ||
+                action == "Move" && GameModel.modelState == ModelState.LastMoveDelay ||
+                action == "Double" && GameModel.gameState.DoubleCube > 1)
+            {
+                NextStep();
+            }
+            UiController.Bubble.SetText("Tutorial/" + GameModel.CurrentFlow);
+            UiController.RollButton.gameObject.SetActive(Step.Action == "Roll" &&
+                (GameModel.modelState == ModelState.InitialRoll || UiController.RollButton.gameObject.activeSelf));
+            UiController.DoubleButton.gameObject.SetActive(Step.Action == "Double" && CanDouble);
+            GameModel.TutorialPaused = Step.Action == null;
+            return GameModel.TutorialPaused;
+        }
+
+        /// <summary>
+        /// The current step's entry in the script; an empty one for a step that only explains.
+        /// </summary>
+        private TutorialScript.Step Step
+        {
+            get { return script.Steps.FirstOrDefault(s => s.Name == GameModel.CurrentFlow.ToString()) ?? new TutorialScript.Step(); }
+        }
+
+        /// <summary>
+        /// Goes to the next step and sets the board it shows, if any.
+        /// </summary>
+        private void NextStep()
+        {
+            GameModel.CurrentFlow++;
+            rolls = 0;
+            if (Step.Checkers1 != null)
+            {
+                Step.Checkers1.CopyTo(GameModel.gameState.Checkers1, 0);
+                Step.Checkers2.CopyTo(GameModel.gameState.Checkers2, 0);
+                UiController.UpdateBoardState();
+            }
+        }
+
+        /// <summary>
+        /// Rolls the step's next dice and plays on from them as the model does after a roll; the
+        /// opening roll gives player 1 the first turn.
+        /// </summary>
+        private void RollTutorialDice()
+        {
+            var dice = Step.Dice.Skip(2 * rolls++).Take(2).ToList();
+            if (dice[0] == dice[1])
+            {
+                dice.AddRange(dice);
+            }
+            if (GameModel.modelState == ModelState.InitialRoll)
+            {
+                GameModel.gameState.CurrentPlayer = 1;
+            }
+            GameModel.gameState.DiceHops = dice;
+            GameModel.CurrentDices.Clear();
+            GameModel.CurrentDices.AddRange(dice);
+            GameModel.history.Clear();
+            GameModel.doAnimateDouble();
+        }
+
+        /// <summary>
+        /// Ends the tutorial on the main menu, with no match saved for Resume and none of its
+        /// moves or rolls left for the match Resume loads.
+        /// </summary>
+        private void QuitTutorial()
+        {
+            Settings.PlayingTutorial = false;
+            Settings.PendingMoves.Clear();
+            Settings.Rolling = false;
+            ChangeState(GameStateManager.MainMenuStateInstance);
         }
 
         private static IEnumerator Pause()
         {
-            yield return new UnityEngine.WaitForSeconds(0.5f);
+            yield return new WaitForSeconds(0.5f);
             Main.Instance.GameStateManager.FireAction(GameAction.GamePlayDoNext);
         }
 

@@ -1,4 +1,6 @@
 using LORVIVIO.Backgammon.DialogState;
+using LORVIVIO.Backgammon.GameLogic.Data;
+using LORVIVIO.Backgammon.GameLogic.Players;
 using LORVIVIO.Backgammon.GameState;
 using LORVIVIO.Backgammon.Scenes;
 using LORVIVIO.StateManagement;
@@ -75,11 +77,45 @@ namespace LORVIVIO.Backgammon
                 case GameAction.ProvidersDebug:
                     DialogStateManager.OpenDialog(DialogStateManager.ProviderSelectorDialog);
                     break;
+                case GameAction.Help:
+                    DialogStateManager.OpenDialog(DialogStateManager.QuestionDialog, new QuestionDialogData
+                    {
+                        Message = LORVIVIOLocalization.GetLocalizedText("TutorialQuestion"),
+                        AcceptButtonText = LORVIVIOLocalization.GetLocalizedText("Yes"),
+                        RejectButtonText = LORVIVIOLocalization.GetLocalizedText("No"),
+                        AcceptAction = GameAction.TutorialDialogAccept,
+                        RejectAction = GameAction.TutorialDialogReject
+                    });
+                    break;
+                case GameAction.TutorialDialogAccept:
+                    StartTutorial();
+                    break;
                 case GameAction.Sound:
                     Settings.SoundOn = !Settings.SoundOn;
                     Main.Instance.SaveSettings();
                     break;
             }
+        }
+
+        /// <summary>
+        /// The tutorial's match: one player against the computer at its best, with the cube, from
+        /// the first step; the setup screen's choices stay as they are.
+        /// </summary>
+        private void StartTutorial()
+        {
+            var model = Main.Instance.GameModel;
+            var players = Settings.PlayerCount;
+            var difficulty = Settings.Difficulty;
+            Settings.PlayerCount = 1;
+            Settings.Difficulty = AIDifficulty.Expert;
+            Settings.PlayingTutorial = true;
+            model.NewGame();
+            Settings.PlayerCount = players;
+            Settings.Difficulty = difficulty;
+            model.DoublingCube = true;
+            model.GameScore.IsCrawfordRound = false;
+            model.CurrentFlow = TutorialStep.InitRoll;
+            ChangeState(GameStateManager.GameplayState);
         }
     }
 }
