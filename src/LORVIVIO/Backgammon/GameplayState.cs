@@ -317,12 +317,13 @@ namespace LORVIVIO.Backgammon
                 action == "Double" && GameModel.gameState.DoubleCube > 1)
             {
                 NextStep();
+                action = Step.Action;
             }
             UiController.Bubble.SetText("Tutorial/" + GameModel.CurrentFlow);
-            UiController.RollButton.gameObject.SetActive(Step.Action == "Roll" &&
-                (GameModel.modelState == ModelState.InitialRoll || UiController.RollButton.gameObject.activeSelf));
-            UiController.DoubleButton.gameObject.SetActive(Step.Action == "Double" && CanDouble);
-            GameModel.TutorialPaused = Step.Action == null;
+            UiController.RollButton.gameObject.SetActive(action == "Roll" && (GameModel.modelState == ModelState.InitialRoll ||
+                                                                              GameModel.modelState == ModelState.DiceRoll && !GameModel.IsAiTurn));
+            UiController.DoubleButton.gameObject.SetActive(action == "Double" && CanDouble);
+            GameModel.TutorialPaused = action == null;
             return GameModel.TutorialPaused;
         }
 
@@ -341,10 +342,11 @@ namespace LORVIVIO.Backgammon
         {
             GameModel.CurrentFlow++;
             rolls = 0;
-            if (Step.Checkers1 != null)
+            var step = Step;
+            if (step.Checkers1 != null)
             {
-                Step.Checkers1.CopyTo(GameModel.gameState.Checkers1, 0);
-                Step.Checkers2.CopyTo(GameModel.gameState.Checkers2, 0);
+                step.Checkers1.CopyTo(GameModel.gameState.Checkers1, 0);
+                step.Checkers2.CopyTo(GameModel.gameState.Checkers2, 0);
                 UiController.UpdateBoardState();
             }
         }
@@ -432,18 +434,6 @@ namespace LORVIVIO.Backgammon
                 GameModel.DoNext(move);
             }
             Act();
-        }
-
-        private void Ask(string message, string acceptKey, string rejectKey, GameAction acceptAction, GameAction rejectAction)
-        {
-            DialogStateManager.OpenDialog(DialogStateManager.QuestionDialog, new QuestionDialogData
-            {
-                Message = message,
-                AcceptButtonText = LORVIVIOLocalization.GetLocalizedText(acceptKey),
-                RejectButtonText = LORVIVIOLocalization.GetLocalizedText(rejectKey),
-                AcceptAction = acceptAction,
-                RejectAction = rejectAction
-            });
         }
     }
 }

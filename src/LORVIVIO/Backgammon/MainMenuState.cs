@@ -78,14 +78,8 @@ namespace LORVIVIO.Backgammon
                     DialogStateManager.OpenDialog(DialogStateManager.ProviderSelectorDialog);
                     break;
                 case GameAction.Help:
-                    DialogStateManager.OpenDialog(DialogStateManager.QuestionDialog, new QuestionDialogData
-                    {
-                        Message = LORVIVIOLocalization.GetLocalizedText("TutorialQuestion"),
-                        AcceptButtonText = LORVIVIOLocalization.GetLocalizedText("Yes"),
-                        RejectButtonText = LORVIVIOLocalization.GetLocalizedText("No"),
-                        AcceptAction = GameAction.TutorialDialogAccept,
-                        RejectAction = GameAction.TutorialDialogReject
-                    });
+                    Ask(LORVIVIOLocalization.GetLocalizedText("TutorialQuestion"), "Yes", "No",
+                        GameAction.TutorialDialogAccept, GameAction.TutorialDialogReject);
                     break;
                 case GameAction.TutorialDialogAccept:
                     StartTutorial();

@@ -36,14 +36,8 @@ namespace LORVIVIO.Backgammon
             switch (gameAction)
             {
                 case GameAction.StatsReset:
-                    DialogStateManager.OpenDialog(DialogStateManager.QuestionDialog, new QuestionDialogData
-                    {
-                        Message = LORVIVIOLocalization.GetLocalizedText("ClearStatsQuestion"),
-                        AcceptButtonText = LORVIVIOLocalization.GetLocalizedText("Yes"),
-                        RejectButtonText = LORVIVIOLocalization.GetLocalizedText("No"),
-                        AcceptAction = GameAction.StatsDoReset,
-                        RejectAction = GameAction.None
-                    });
+                    Ask(LORVIVIOLocalization.GetLocalizedText("ClearStatsQuestion"), "Yes", "No",
+                        GameAction.StatsDoReset, GameAction.None);
                     break;
                 case GameAction.StatsDoReset:
                     UiController.ResetStats();

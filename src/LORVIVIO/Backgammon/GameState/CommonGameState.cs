@@ -1,4 +1,5 @@
 using LORVIVIO.Backgammon.DialogState;
+using LORVIVIO.StateManagement;
 using LORVIVIO.StateManagement.Controllers;
 using UnityEngine;
 
@@ -50,6 +51,22 @@ namespace LORVIVIO.Backgammon.GameState
         public void ChangeState(BaseGameState state, object data = null)
         {
             GameStateManager.ChangeState(state, data);
+        }
+
+        /// <summary>
+        /// Opens the question dialog with the message and the buttons' text keys; its buttons
+        /// raise the actions in this state.
+        /// </summary>
+        protected void Ask(string message, string acceptKey, string rejectKey, GameAction acceptAction, GameAction rejectAction)
+        {
+            DialogStateManager.OpenDialog(DialogStateManager.QuestionDialog, new QuestionDialogData
+            {
+                Message = message,
+                AcceptButtonText = LORVIVIOLocalization.GetLocalizedText(acceptKey),
+                RejectButtonText = LORVIVIOLocalization.GetLocalizedText(rejectKey),
+                AcceptAction = acceptAction,
+                RejectAction = rejectAction
+            });
         }
     }
 }
