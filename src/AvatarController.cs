@@ -391,6 +391,7 @@ public class AvatarController : MonoBehaviour
 
 		long orMask = 0;
 		if (_isMale) orMask = GENDER_MASK;
+		if (_isRobot) orMask |= ROBOT_MASK;
 
 		return avatarCode | orMask;
 	}

@@ -44,8 +44,8 @@ public class AvatarFeature
     );
 
     /// <summary>
-    /// Option 2 is marked Ignore, so random picks skip it. Each of the other five comes up with
-    /// chance 1/5.
+    /// Option 2 is marked Ignore, so random picks skip it. Option 5 is male only, so a male avatar
+    /// gets each of the other five with chance 1/5 and a female one each of four with chance 1/4.
     /// </summary>
     public static AvatarFeature EYEBROWS = new AvatarFeature(
          /* index */                new FeatureOption(0, "avatars/eyebrows/type0", new Vector2(102, 193), 0, 6, RandomAvatarIdentity.Both)
@@ -151,7 +151,8 @@ public class AvatarFeature
 
     /// <summary>
     /// Keys 0-5 are male, 16-21 are female and 32-37 are shared. Only six of the eighteen options
-    /// are unlocked, so each unlocked option comes up with chance 1/6 in a random pick.
+    /// are unlocked, two per gender and two shared, so each of the four that fit the avatar comes
+    /// up with chance 1/4 in a random pick.
     /// </summary>
     public static AvatarFeature CLOTHES = new AvatarFeature(
          /* male options */         new long[] {0, 1, 2, 3, 4, 5, 32, 33, 34, 35, 36, 37}
@@ -211,8 +212,8 @@ public class AvatarFeature
     );
 
     /// <summary>
-    /// Keys 8-11 all map to the empty option. With twelve eligible entries, a random hair pick
-    /// gives no hair with chance 4/12 = 1/3.
+    /// Keys 8-11 all map to the empty option. A male avatar has nine eligible entries, so a random
+    /// hair pick gives him no hair with chance 4/9.
     /// </summary>
     public static AvatarFeature HAIR = new AvatarFeature(
          /* male options */         new long[] {0, 1, 2, 6, 7, 8}
@@ -276,14 +277,11 @@ public class AvatarFeature
     public AvatarFeature(long[] maleOptionsList, long[] femaleOptionsList, params FeatureOption[] options)
     {
         this.Options = new Dictionary<long, FeatureOption>();
-        this.MaleOptionsList = new List<long>();
-        this.FemaleOptionsList = new List<long>();
+        this.MaleOptionsList = new List<long>(maleOptionsList);
+        this.FemaleOptionsList = new List<long>(femaleOptionsList);
 
         for (int i = 0; i < options.Length; i++)
         {
-            MaleOptionsList.Add(options[i].index);
-            FemaleOptionsList.Add(options[i].index);
-
             this.Options.Add(options[i].index, options[i]);
         }
 
@@ -293,7 +291,7 @@ public class AvatarFeature
 
     /// <summary>
     /// Returns an option key, not a position. HAIR_COLOR is special-cased, and every other feature
-    /// retries until it draws an unlocked option that is not Ignore.
+    /// retries until it draws an unlocked option that is not Ignore and fits the identity.
     /// </summary>
     public long getRandomOptionIndex(RandomAvatarIdentity identityToSearch)
     {
@@ -312,16 +310,18 @@ public class AvatarFeature
         int index = 0;
         bool done = false;
 
-        // The loop ends only once it draws an option that is neither Ignore nor locked. A feature
-        // needs at least one such option, or this never returns.
+        // The loop ends only once it draws an option that is neither Ignore nor locked and fits the
+        // identity. A feature needs at least one such option, or this never returns.
         do
         {
             // This draws a position in 0..Count-1. ElementAt maps that position to the entry at
             // that point in the dictionary's enumeration.
             index = rand.Next(Options.Count);
 
-            // if identity is ignore or option is locked, repeat
-            if (Options.ElementAt(index).Value.identity == RandomAvatarIdentity.Ignore || Options.ElementAt(index).Value.locked)
+            // if identity is ignore, option is locked or it is the other gender's (Neither forces
+            // no gender), repeat
+            if (Options.ElementAt(index).Value.identity == RandomAvatarIdentity.Ignore || Options.ElementAt(index).Value.locked
+                || (identityToSearch != RandomAvatarIdentity.Neither && Options.ElementAt(index).Value.identity != RandomAvatarIdentity.Both && Options.ElementAt(index).Value.identity != identityToSearch))
                 done = false;
             else done = true;
 

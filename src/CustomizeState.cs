@@ -223,17 +223,18 @@ public class CustomizeState : CommonGameState<CustomizeStateController, Customiz
                     return;
                 }
 
-                // Additive features toggle membership in a set, so choosing option 3 twice adds it
-                // and then removes it. Other features hold a single value.
+                // Additive features toggle membership in a set of option values, so choosing option
+                // 3 twice adds it and then removes it. Other features hold a single value.
                 if (UiController.IsAdditiveFeature)
                 {
-                    if (UiController.SelectedIndices.Contains(index))
+                    int value = (int)UiController.GetCurrentSelectedValue(index);
+                    if (UiController.SelectedIndices.Contains(value))
                     {
-                        UiController.SelectedIndices.Remove(index);
+                        UiController.SelectedIndices.Remove(value);
                     }
                     else
                     {
-                        UiController.SelectedIndices.Add(index);
+                        UiController.SelectedIndices.Add(value);
                     }
 
                     UiController.WorkingAvatar.UpdateValues(UiController.SelectedFeature, UiController.SelectedIndices);
@@ -254,6 +255,7 @@ public class CustomizeState : CommonGameState<CustomizeStateController, Customiz
                 // index outside it throws.
                 UiController.WorkingAvatar.UpdateValues(AvatarFeature.HAIR_COLOR, (long)CustomizeUIController.ColorIndices[(int) data]);
                 UiController.UpdateIndices();
+                UiController.WorkingAvatar.DrawAvatar(false, 0);
                 break;
             case GameAction.CustomizeFeature:
                 // Tab numbers map as 0 clothes, 1 hats, 2 face type, 3 eye color, 4 mouth, 5 nose,

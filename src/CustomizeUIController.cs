@@ -294,7 +294,7 @@ public class CustomizeUIController : StateControllerUiBehaviour
 			}
 			else
             {
-                if ((IsAdditiveFeature && SelectedIndices.Contains(i)) || (!IsAdditiveFeature && SelectedIndex == GetCurrentSelectedValue(i)))
+                if ((IsAdditiveFeature && SelectedIndices.Contains((int)GetCurrentSelectedValue(i))) || (!IsAdditiveFeature && SelectedIndex == GetCurrentSelectedValue(i)))
                 {
                     image += "-selected";
                 }
@@ -309,7 +309,7 @@ public class CustomizeUIController : StateControllerUiBehaviour
 			if (SelectedFeature.Equals(AvatarFeature.SKIN_FEATURES) || SelectedFeature.Equals(AvatarFeature.JEWELRY))
 			{
 				var list = new List<int>();
-				list.Add(i);
+				list.Add((int)GetCurrentSelectedValue(i));
 				avatar.UpdateValues(SelectedFeature, list);
 			}
 			else

@@ -35,14 +35,14 @@ public class ToggleButton : GameActionButton
         {
             img.SetSpriteAndMaterialWithName("off");
             img.transform.SetPositionAndRotation(
-                transform.position + new Vector3(180f * transform.lossyScale.y, 0f), Quaternion.identity);
+                transform.position + new Vector3(180f * transform.lossyScale.x, 0f), Quaternion.identity);
         }
         else if (state == ToggleButtonState.Disabled)
         {
             interactable = false;
             img.SetSpriteAndMaterialWithName("disabled");
             img.transform.SetPositionAndRotation(
-                transform.position + new Vector3(180f * transform.lossyScale.y, 0f), Quaternion.identity);
+                transform.position + new Vector3(180f * transform.lossyScale.x, 0f), Quaternion.identity);
         }
     }
 }

@@ -85,6 +85,13 @@ namespace Backgammon.Tests
             Assert.Equal(Products.GetTitle(Products.UnlockAvatars), unlock.DialogController.TitleText.text);
             unlock.DialogController.CloseButton.onClick.Invoke();
 
+            // A picked hair colour shows on the avatar at once.
+            editor.FeatureButtons.transform.GetChild(6).GetComponent<GameActionButton>().onClick.Invoke();
+            editor.ColorButtons.transform.GetChild(1).GetComponent<GameActionButton>().onClick.Invoke();
+            Host.RunFrames(1);
+            var frame = "-" + AvatarFeature.HAIR_COLOR.Options[CustomizeUIController.ColorIndices[1]].imageIndex;
+            Assert.Contains(editor.WorkingAvatar.GetComponentsInChildren<AtlasImage>(), image => image.sprite.name.StartsWith("hair-") && image.sprite.name.EndsWith(frame));
+
             (editor.WorkingAvatar.IsMale ? editor.FemaleButton : editor.MaleButton).onClick.Invoke();
             var avatar = editor.WorkingAvatar.AvatarCode;
             Assert.NotEqual(avatar, main.AppSettings.Player2Avatar);
@@ -98,23 +105,47 @@ namespace Backgammon.Tests
         }
 
         [Fact]
-        public void TheHairsSecondPageShowsThreeOptionsAndReopensOnThatPage()
+        public void PagesAndRandomPicksFollowTheAvatarsGender()
         {
             var main = TestApp.Start(ScreenScenes.All);
             var states = main.GameStateManager;
             states.MainMenuStateInstance.UiController.Button_Play.onClick.Invoke();
             states.GameSetupState.UiController.CustomizeButtons[0].onClick.Invoke();
             var editor = states.CustomizeState.UiController;
-            var hair = editor.FeatureButtons.transform.GetChild(6).GetComponent<GameActionButton>();
+            var mouth = editor.FeatureButtons.transform.GetChild(4).GetComponent<GameActionButton>();
 
-            hair.onClick.Invoke();
+            editor.FemaleButton.onClick.Invoke();
+            mouth.onClick.Invoke();
             editor.RightButton.onClick.Invoke();
             editor.OptionButtons.transform.GetChild(0).GetComponent<GameActionButton>().onClick.Invoke();
-            hair.onClick.Invoke();
+            mouth.onClick.Invoke();
+            // A female avatar's second mouth page holds the shared mouths; a male one has one page.
+            Assert.Equal((1L, 0L, 2), (editor.CurrentPage, editor.SelectedIndex, editor.NumPages));
+            editor.MaleButton.onClick.Invoke();
+            Assert.Equal((0L, 1), (editor.CurrentPage, editor.NumPages));
 
-            Assert.Equal(1L, editor.CurrentPage);
-            Assert.Equal((true, false), (editor.LeftButton.GetComponent<AtlasImage>().enabled, editor.RightButton.GetComponent<AtlasImage>().enabled));
-            Assert.Equal(new[] { true, true, true, false, false, false }, Enumerable.Range(0, 6).Select(i => editor.OptionButtons.transform.GetChild(i).gameObject.activeSelf));
+            editor.FemaleButton.onClick.Invoke();
+            for (int i = 0; i < 20; i++)
+            {
+                editor.ToggleButton.onClick.Invoke();
+                foreach (var feature in new[] { AvatarFeature.CLOTHES, AvatarFeature.HAIR })
+                {
+                    Assert.NotEqual(RandomAvatarIdentity.Male, feature.Options[editor.WorkingAvatar.GetFeatureValue(feature)].identity);
+                }
+            }
+        }
+
+        [Fact]
+        public void AnUnchangedRobotAvatarLeavesTheEditorWithoutThePrompt()
+        {
+            var main = TestApp.Start(ScreenScenes.All);
+            var states = main.GameStateManager;
+            main.AppSettings.Player1Avatar = 1L << (AvatarController.featureMapToBits.Values.Sum() + 1);
+            states.MainMenuStateInstance.UiController.Button_Play.onClick.Invoke();
+            states.GameSetupState.UiController.CustomizeButtons[0].onClick.Invoke();
+
+            states.CustomizeState.UiController.BackButton.onClick.Invoke();
+            Assert.Same(states.GameSetupState, states.CurrentState);
         }
 
         [Fact]
