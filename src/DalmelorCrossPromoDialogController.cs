@@ -120,8 +120,8 @@ public class DalmelorCrossPromoDialogController : DialogController
     }
 
     /// <summary>
-    /// Listeners are cleared before being added, so showing the dialog repeatedly does not register
-    /// duplicate handlers.
+    /// Listeners are cleared before being added, and DragMe is added once, so showing the dialog
+    /// repeatedly does not register duplicate handlers.
     /// </summary>
     public void PrepareToShow()
     {
@@ -144,8 +144,14 @@ public class DalmelorCrossPromoDialogController : DialogController
         ButtonAdClickLandscape.onClick.AddListener(OnPromoOrHomepageClick);
         ButtonAdClickPortrait.onClick.AddListener(OnPromoOrHomepageClick);
 
-        ButtonAdClickLandscape.gameObject.AddComponent<DragMe>();
-        ButtonAdClickPortrait.gameObject.AddComponent<DragMe>();
+        if (ButtonAdClickLandscape.GetComponent<DragMe>() == null)
+        {
+            ButtonAdClickLandscape.gameObject.AddComponent<DragMe>();
+        }
+        if (ButtonAdClickPortrait.GetComponent<DragMe>() == null)
+        {
+            ButtonAdClickPortrait.gameObject.AddComponent<DragMe>();
+        }
 
         ButtonLandscapeArrowLeftClick.onClick.RemoveAllListeners();
         ButtonLandscapeArrowRightClick.onClick.RemoveAllListeners();
@@ -688,8 +694,8 @@ public class DalmelorCrossPromoDialogController : DialogController
    
     /// <summary>
     /// Returns null when the button JSON or the image bytes for the requested orientation are
-    /// missing, or when the JSON cannot be parsed. LoadImage replaces the 16×16 placeholder with
-    /// the decoded size.
+    /// missing, when the JSON cannot be parsed, or when the image cannot be decoded. LoadImage
+    /// replaces the 16×16 placeholder with the decoded size.
     /// </summary>
     private UIPromo CreateUIPromoFromDalmelorPromo(bool loadPortrait, PromoResult promo, float xPosition)
     {
@@ -748,10 +754,11 @@ public class DalmelorCrossPromoDialogController : DialogController
             hasLoaded = true;
         }
 
-        // A failed decode invalidates the promo in the library.
+        // A failed decode invalidates the promo in the library, and it is not shown.
         if (hasLoaded)
         {
             DalmelorPromoLib.InvalidatePromo(promo);
+            return null;
         }
 
         Color textColor = Color.white;

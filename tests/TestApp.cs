@@ -32,6 +32,7 @@ namespace Backgammon.Tests
             Application.persistentDataPath = Path.Combine(folder, "data");
             Application.temporaryCachePath = Path.Combine(folder, "cache");
             Application.OpenedURLs.Clear();
+            Application.AdvertisingIdentifier = null;
             if (Environment.GetEnvironmentVariable("DALMELOR_SERVER_URL") == null)
             {
                 Environment.SetEnvironmentVariable("DALMELOR_SERVER_URL", AdServer.Url);

@@ -771,8 +771,11 @@ namespace Dalmelor
         {
             _wasActivatedCalled = true;
 
-            // invokes an ad session message if needed
-            Task _ = CheckIfNewSessionShouldBeStarted();
+            // invokes an ad session message if needed, once the first session has set up the state
+            if (stateData != null)
+            {
+                Task _ = CheckIfNewSessionShouldBeStarted();
+            }
         }
 
         public static void OnAppDeactivated()
@@ -804,7 +807,10 @@ namespace Dalmelor
                     sb.Append(string.Join(",", BANNER_AD_CAPABILITIES[type]));
                 }
                 sb.Append("&nonce=");
-                sb.Append(rand.Next(1000000));
+                lock (rand)
+                {
+                    sb.Append(rand.Next(1000000));
+                }
 
                 var req = WebRequest.Create(sb.ToString()) as HttpWebRequest;
 
@@ -908,6 +914,7 @@ namespace Dalmelor
         {
             sessionId = UNKNOWN_SESSION;
             sessionError = null;
+            ConnectionState.ActiveError = null;
             
             if (!WasInitialized && IsDebugModeEnabled)
             {
@@ -1064,6 +1071,7 @@ namespace Dalmelor
             _commonCache = DalmelorCommonCache.LoadCache(DalmelorCommonCache.CACHE_DATAFILE);
 
             SetupState(platform);
+            _timeWhenToForceStartNewSession = GetNextTimeAtWhichToRestartSession();
             await SendSessionStart_WorkerThread();
 
             // if we got external promo requests, we also want to start the ad lib straight away

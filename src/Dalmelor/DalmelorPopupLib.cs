@@ -435,8 +435,11 @@ public static class DalmelorPopupLib
 				url.Append(WebUtility.UrlEncode(action));
 				url.Append("&nonce=");
 				// The random value from 0 to 999999 makes repeated reports of the same popup and
-				// action use different URLs.
-				url.Append(_rand.Next(1000000));
+				// action use different URLs. The generator is shared by parallel reports, so it is
+				// locked.
+				lock (_rand) {
+					url.Append(_rand.Next(1000000));
+				}
 
 				HttpWebRequest request = HttpWebRequest.Create(url.ToString()) as HttpWebRequest;
 				DalmelorLib.SetRequestHeaders(request.Headers);

@@ -99,7 +99,7 @@ namespace Dalmelor {
 				promoUrlBuilder.Append(DalmelorLib.PLATFORM.ToString().ToLower());
 
 				DateTime lastCacheTime = new DateTime(1, DateTimeKind.Utc);
-				lock (_fileLock) {
+				lock (promoLock) {
 					PromoResult bestPromo = null;
 					for (int i = 0; i < readyPromos.Count; ++i) {
 						PromoResult promo = readyPromos[i];
@@ -121,7 +121,9 @@ namespace Dalmelor {
 				promoUrlBuilder.Append(Application.internetReachability.ToString());
 
 				promoUrlBuilder.Append("&nonce=");
-				promoUrlBuilder.Append(rand.Next(1000000));
+				lock (rand) {
+					promoUrlBuilder.Append(rand.Next(1000000));
+				}
 				if (DalmelorLib.IsDebugModeEnabled) {
 					promoUrlBuilder.Append("&debug=1");
 				}
@@ -152,7 +154,7 @@ namespace Dalmelor {
 				PromoResult[] promoresults = PromoResult.DecodeMultiple(json);
 				List<PromoResult> newAvailablePromos = new List<PromoResult>();
 				if (promoresults != null && promoresults.Length > 0) {
-					lock (_fileLock) {
+					lock (promoLock) {
 						for (int i = 0; i < promoresults.Length; ++i) {
 							PromoResult promo = promoresults[i];
 							promo._retrievedTime = serverDate;
@@ -639,7 +641,10 @@ namespace Dalmelor {
 
 			// these are tweakable -- dampen will add to the count and give low priority promos a better shot
 			int dampen = (100 + results.Count);
-			int roll = rand.Next(dampen);
+			int roll;
+			lock (rand) {
+				roll = rand.Next(dampen);
+			}
 			if (roll >= 100) {
 				return results[roll - 100];
 			}
@@ -718,7 +723,9 @@ namespace Dalmelor {
 					logUrlBuilder.Append(System.Net.WebUtility.UrlEncode(action));
 
 					logUrlBuilder.Append("&nonce=");
-					logUrlBuilder.Append(rand.Next(1000000));
+					lock (rand) {
+						logUrlBuilder.Append(rand.Next(1000000));
+					}
 
 					webRequest = WebRequest.Create(logUrlBuilder.ToString()) as HttpWebRequest;
 					DalmelorLib.SetRequestHeaders(webRequest.Headers);

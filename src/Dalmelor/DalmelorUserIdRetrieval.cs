@@ -34,7 +34,8 @@ namespace Dalmelor
                 bool handled = Application.RequestAdvertisingIdentifierAsync(
                     (string advertisingId, bool trackingEnabled, string error) =>
                     {
-                        DalmelorDeviceAndUserPlatformHelpers._cachedUserID = advertisingId;
+                        // No id (an error, or ad tracking limited): a random one, as off the device.
+                        DalmelorDeviceAndUserPlatformHelpers._cachedUserID = string.IsNullOrEmpty(advertisingId) ? Guid.NewGuid().ToString() : advertisingId;
                         OnUserIdRetrieved(platform);
                     }
                 );

@@ -75,11 +75,23 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// As on a platform without an advertising id: false, and the callback is not called.
+        /// What the device's advertising id service answers (id, tracking enabled, error). Null, as
+        /// on a platform without one, makes the request return false and call nothing.
+        /// </summary>
+        public static (string Id, bool TrackingEnabled, string Error)? AdvertisingIdentifier { get; set; }
+
+        /// <summary>
+        /// Answers with AdvertisingIdentifier on the next frame.
         /// </summary>
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
         {
-            return false;
+            var answer = AdvertisingIdentifier;
+            if (answer == null)
+            {
+                return false;
+            }
+            Host.Post(() => delegateMethod(answer.Value.Id, answer.Value.TrackingEnabled, answer.Value.Error));
+            return true;
         }
     }
 

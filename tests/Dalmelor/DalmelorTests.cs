@@ -33,6 +33,9 @@ namespace Backgammon.Tests
         {
             Server.MediationJson = "{\"interstitial\":{\"providers\":[{\"AdMediationProviderMetaData\":{\"ProviderId\":\"vungle\"}}]}}";
             TestApp.Start();
+            // The device limits ad tracking and gives no advertising id.
+            Application.AdvertisingIdentifier = ("", false, "limited");
+            TestApp.Restart();
 
             // The ads try the networks in the config's order: Vungle first.
             var interstitials = AdManager.Instance.Providers[AdType.Interstiatial];
@@ -40,6 +43,7 @@ namespace Backgammon.Tests
             Assert.True(DalmelorLib.IsSessionReady);
             Assert.Equal(Server.Sessions.Last(), DalmelorLib.GetSessionId());
             Assert.Contains("appkey=backgammon-googleplay-staging", Server.Requests.First());
+            Assert.Matches("^/session\\?userid=[^&]+&", Server.Requests.Last(r => r.StartsWith("/session?")));
         }
 
         [Fact]

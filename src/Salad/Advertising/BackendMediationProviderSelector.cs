@@ -99,8 +99,8 @@ namespace Salad.Advertising{
 		}
 
 		/// <summary>
-		/// Returns 0 when current is null or absent from the backend order, so the caller's +1
-		/// starts the search at index 1.
+		/// Returns 0 when current is null, and -1 when it is absent from the backend order, so the
+		/// caller's +1 starts the search at the head of the order.
 		/// </summary>
 		private int GetIndexOfCurrentGameAdProviderInBackendProviders(AdProvider current){
 			if (current == null){
@@ -114,7 +114,7 @@ namespace Salad.Advertising{
 					return i;
 				}
 			}
-			return 0;
+			return -1;
 		}
 
 		/// <summary>

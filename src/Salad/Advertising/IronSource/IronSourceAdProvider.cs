@@ -35,13 +35,13 @@ namespace Salad.Advertising.IronSource
             Logger.Log(this, "LoadAd");
             // Replaces any earlier pending load task.
             _loadTask = loadVideoTask;
-            IronSourceEndpoint.LoadAd(string.Empty);
+            IronSourceEndpoint.LoadAd(_placement);
         }
         public override void ShowAd(ShowAdTask playVideoTask)
         {
             Logger.Log(this, "ShowAd");
             _playTask = playVideoTask;
-            IronSourceEndpoint.ShowAd(string.Empty);
+            IronSourceEndpoint.ShowAd(_placement);
         }
         
         /// <summary>

@@ -38,13 +38,13 @@ namespace Salad.Advertising.Leadbolt
             Logger.Log(this, "LoadAd");
             // Replaces any earlier pending load task.
             _loadTask = loadVideoTask;
-            LeadboltEndpoint.LoadAd(string.Empty);
+            LeadboltEndpoint.LoadAd(_placement);
         }
         public override void ShowAd(ShowAdTask playVideoTask)
         {
             Logger.Log(this, "ShowAd");
             _playTask = playVideoTask;
-            LeadboltEndpoint.ShowAd(string.Empty);
+            LeadboltEndpoint.ShowAd(_placement);
         }
 
         /// <summary>

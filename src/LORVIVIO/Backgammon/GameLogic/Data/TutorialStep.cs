@@ -77,8 +77,11 @@ namespace LORVIVIO.Backgammon.GameLogic.Data
         Double,
         [EnumMember]
         Double2,
+        [EnumMember]
         Double3,
+        [EnumMember]
         Double4,
+        [EnumMember]
         Double5,
         [EnumMember]
         FinishGameInfo1,
@@ -94,6 +97,7 @@ namespace LORVIVIO.Backgammon.GameLogic.Data
         BearingOffPieces2,
         [EnumMember]
         BearingOffPieces3,
+        [EnumMember]
         BearingOffPieces4,
         [EnumMember]
         MultipointGame,
