@@ -66,9 +66,7 @@ namespace Backgammon.Tests
         {
             var main = TestApp.Start(ScreenScenes.All);
             var states = main.GameStateManager;
-            states.MainMenuStateInstance.UiController.Button_Play.onClick.Invoke();
-            states.GameSetupState.UiController.CustomizeButtons[1].onClick.Invoke();
-            var editor = states.CustomizeState.UiController;
+            var editor = OpenEditor(main, 1);
 
             editor.NameButton.onClick.Invoke();
             var input = MessageBridge.Module<InputDialogModule>();
@@ -107,11 +105,7 @@ namespace Backgammon.Tests
         [Fact]
         public void PagesAndRandomPicksFollowTheAvatarsGender()
         {
-            var main = TestApp.Start(ScreenScenes.All);
-            var states = main.GameStateManager;
-            states.MainMenuStateInstance.UiController.Button_Play.onClick.Invoke();
-            states.GameSetupState.UiController.CustomizeButtons[0].onClick.Invoke();
-            var editor = states.CustomizeState.UiController;
+            var editor = OpenEditor(TestApp.Start(ScreenScenes.All), 0);
             var mouth = editor.FeatureButtons.transform.GetChild(4).GetComponent<GameActionButton>();
 
             editor.FemaleButton.onClick.Invoke();
@@ -141,10 +135,8 @@ namespace Backgammon.Tests
             var main = TestApp.Start(ScreenScenes.All);
             var states = main.GameStateManager;
             main.AppSettings.Player1Avatar = 1L << (AvatarController.featureMapToBits.Values.Sum() + 1);
-            states.MainMenuStateInstance.UiController.Button_Play.onClick.Invoke();
-            states.GameSetupState.UiController.CustomizeButtons[0].onClick.Invoke();
 
-            states.CustomizeState.UiController.BackButton.onClick.Invoke();
+            OpenEditor(main, 0).BackButton.onClick.Invoke();
             Assert.Same(states.GameSetupState, states.CurrentState);
         }
 
@@ -216,6 +208,16 @@ namespace Backgammon.Tests
 
             Assert.Null(main.DialogStateManager.CurrentState);
             Assert.Equal(new[] { "market://details?id=" + Application.identifier }, Application.OpenedURLs);
+        }
+
+        /// <summary>
+        /// From the main menu through the setup screen to the avatar editor of the player.
+        /// </summary>
+        private static CustomizeUIController OpenEditor(Main main, int player)
+        {
+            main.GameStateManager.MainMenuStateInstance.UiController.Button_Play.onClick.Invoke();
+            main.GameStateManager.GameSetupState.UiController.CustomizeButtons[player].onClick.Invoke();
+            return main.GameStateManager.CustomizeState.UiController;
         }
     }
 }
